@@ -1,0 +1,200 @@
+// Stand-in for the Unity engine: UI components (plain, nothing drawn).
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    public class Canvas : Behaviour
+    {
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : MonoBehaviour
+    {
+        private Color m_Color = Color.white;
+
+        public virtual Color color
+        {
+            get { return m_Color; }
+            set { m_Color = value; }
+        }
+    }
+
+    public class Text : Graphic
+    {
+        private string m_Text = "";
+
+        public virtual string text
+        {
+            get { return m_Text; }
+            set { m_Text = value ?? ""; }
+        }
+    }
+
+    public class Image : Graphic
+    {
+        private Sprite m_Sprite;
+
+        public Sprite sprite
+        {
+            get { return m_Sprite; }
+            set { m_Sprite = value; }
+        }
+    }
+
+    public class Button : MonoBehaviour
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick; }
+            set { m_OnClick = value; }
+        }
+    }
+
+    public class Toggle : MonoBehaviour
+    {
+        private bool m_IsOn;
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set { m_IsOn = value; }
+        }
+    }
+
+    public class Slider : MonoBehaviour
+    {
+        private float m_MinValue = 0f;
+        private float m_MaxValue = 1f;
+        private float m_Value;
+
+        public float minValue
+        {
+            get { return m_MinValue; }
+            set { m_MinValue = value; m_Value = Clamp(m_Value); }
+        }
+
+        public float maxValue
+        {
+            get { return m_MaxValue; }
+            set { m_MaxValue = value; m_Value = Clamp(m_Value); }
+        }
+
+        public virtual float value
+        {
+            get { return m_Value; }
+            set { m_Value = Clamp(value); }
+        }
+
+        private float Clamp(float v)
+        {
+            float lo = Math.Min(m_MinValue, m_MaxValue);
+            float hi = Math.Max(m_MinValue, m_MaxValue);
+            return v < lo ? lo : (v > hi ? hi : v);
+        }
+    }
+
+    public class Dropdown : MonoBehaviour
+    {
+        [Serializable]
+        public class OptionData
+        {
+            private string m_Text;
+            private Sprite m_Image;
+
+            public OptionData()
+            {
+            }
+
+            public OptionData(string text)
+            {
+                m_Text = text;
+            }
+
+            public string text
+            {
+                get { return m_Text; }
+                set { m_Text = value; }
+            }
+
+            public Sprite image
+            {
+                get { return m_Image; }
+                set { m_Image = value; }
+            }
+        }
+
+        private Text m_CaptionText;
+        private List<OptionData> m_Options = new List<OptionData>();
+        private int m_Value;
+
+        // A dropdown made from the editor's menu comes with a "Label" child holding its caption.
+        internal override void OnAdded()
+        {
+            base.OnAdded();
+            if (m_CaptionText == null)
+            {
+                GameObject label = new GameObject("Label", typeof(RectTransform));
+                label.transform.parent = transform;
+                m_CaptionText = label.AddComponent<Text>();
+            }
+        }
+
+        public List<OptionData> options
+        {
+            get { return m_Options; }
+        }
+
+        public Text captionText
+        {
+            get { return m_CaptionText; }
+            set { m_CaptionText = value; RefreshShownValue(); }
+        }
+
+        // Kept within the options; with no options there is nothing to choose and the value stays.
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                if (m_Options.Count == 0)
+                {
+                    return;
+                }
+                m_Value = Math.Clamp(value, 0, m_Options.Count - 1);
+                RefreshShownValue();
+            }
+        }
+
+        public void RefreshShownValue()
+        {
+            if (m_CaptionText == null)
+            {
+                return;
+            }
+            OptionData data = m_Options.Count > 0 ? m_Options[Math.Clamp(m_Value, 0, m_Options.Count - 1)] : null;
+            m_CaptionText.text = data != null && data.text != null ? data.text : "";
+        }
+    }
+
+    public class InputField : MonoBehaviour
+    {
+        private string m_Text = "";
+
+        public string text
+        {
+            get { return m_Text; }
+            set { m_Text = value ?? ""; }
+        }
+    }
+}
