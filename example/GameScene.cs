@@ -160,7 +160,9 @@ public sealed class GameScene
         hole.name = "Hole";
         hole.transform.SetParent(prefabs.transform, false);
         hole.transform.localScale = Vector3.one * 0.05f;
-        hole.AddComponent<MeshTracker_Track>();
+        MeshTracker_Track.mmt_TrackLayer dent = hole.AddComponent<MeshTracker_Track>().TrackLayer[0];
+        dent.mmt_Size = 0.03f;
+        dent.mmt_Depth = 0.01f;
         EssKIT_EventTrigger fix = hole.AddComponent<EssKIT_EventTrigger>();
         EssKIT_EventTrigger remove = hole.AddComponent<EssKIT_EventTrigger>();
         fix.etEventSelection = EssKIT_EventTrigger.etEventSelection_Internal.Mouse;
