@@ -127,9 +127,7 @@ public class GameManaget : MonoBehaviour
         List<string> currentScorelist=new List<string>();
         if (!string.IsNullOrEmpty(PlayerPrefs.GetString("ScoreBoard")))
         {
-            // Split keeps an empty piece after the trailing separator; the game-over display skips
-            // it because it has no '-'.
-            currentScorelist.AddRange(PlayerPrefs.GetString("ScoreBoard").Split('_'));
+            currentScorelist.AddRange(PlayerPrefs.GetString("ScoreBoard").Split(new[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries));
         }
         string stats=playerName.text+"-"+currentTimerLevel.ToString();
         

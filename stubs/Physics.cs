@@ -55,45 +55,21 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
-        public Bounds bounds
-        {
-            get { return Geometry.BoundsOf(GetShape()); }
-        }
+        public Bounds bounds => Geometry.BoundsOf(GetShape());
 
-        public Rigidbody attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody>(); }
-        }
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
-        internal virtual Shape GetShape()
-        {
-            return new Shape { kind = Shape.Capsule, center = transform.position, p0 = transform.position, p1 = transform.position };
-        }
+        internal virtual Shape GetShape() => new Shape { kind = Shape.Capsule, center = transform.position, p0 = transform.position, p1 = transform.position };
 
-        // The local min and max of the object's mesh, used to size a new collider as Unity does.
+        // The local box of the object's mesh, used to size a new collider as Unity does.
         internal bool MeshLocalBounds(out Vector3 center, out Vector3 size)
         {
-            center = Vector3.zero;
-            size = Vector3.zero;
             MeshFilter mf = GetComponent<MeshFilter>();
-            if (mf == null || mf.sharedMesh == null)
-            {
-                return false;
-            }
-            Vector3[] verts = mf.sharedMesh.vertices;
-            if (verts.Length == 0)
-            {
-                return false;
-            }
-            Vector3 lo = verts[0], hi = verts[0];
-            foreach (Vector3 v in verts)
-            {
-                lo = new Vector3(Math.Min(lo.x, v.x), Math.Min(lo.y, v.y), Math.Min(lo.z, v.z));
-                hi = new Vector3(Math.Max(hi.x, v.x), Math.Max(hi.y, v.y), Math.Max(hi.z, v.z));
-            }
-            center = (lo + hi) * 0.5f;
-            size = hi - lo;
-            return true;
+            Mesh mesh = mf != null ? mf.sharedMesh : null;
+            bool has = mesh != null && mesh.vertices.Length > 0;
+            center = has ? mesh.bounds.center : Vector3.zero;
+            size = has ? mesh.bounds.size : Vector3.zero;
+            return has;
         }
 
         internal Shape CapsuleShape(Vector3 localCenter, float r, float h, int dir)
@@ -183,10 +159,7 @@ namespace UnityEngine
             }
         }
 
-        internal override Shape GetShape()
-        {
-            return CapsuleShape(center, Math.Abs(radius), Math.Abs(height), Math.Max(0, Math.Min(2, direction)));
-        }
+        internal override Shape GetShape() => CapsuleShape(center, Math.Abs(radius), Math.Abs(height), Math.Max(0, Math.Min(2, direction)));
     }
 
     public class MeshCollider : Collider
@@ -244,10 +217,7 @@ namespace UnityEngine
             return CollisionFlags.None;
         }
 
-        internal override Shape GetShape()
-        {
-            return CapsuleShape(center, Math.Abs(radius), Math.Abs(height), 1);
-        }
+        internal override Shape GetShape() => CapsuleShape(center, Math.Abs(radius), Math.Abs(height), 1);
     }
 
     public class Collision
@@ -261,15 +231,9 @@ namespace UnityEngine
         public Collider collider { get; private set; }
         public Rigidbody rigidbody { get; private set; }
 
-        public GameObject gameObject
-        {
-            get { return collider != null ? collider.gameObject : null; }
-        }
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
 
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
+        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public struct RaycastHit
@@ -279,10 +243,7 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
 
-        public Rigidbody rigidbody
-        {
-            get { return collider != null ? collider.attachedRigidbody : null; }
-        }
+        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 
         // As in Unity: the rigidbody's transform when the collider belongs to one, else the collider's.
         public Transform transform
@@ -320,26 +281,12 @@ namespace UnityEngine
             set { m_Mass = Math.Max(1e-7f, value); }
         }
 
+        // Force and Acceleration act over the next fixed step, Impulse and VelocityChange at once.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            if (isKinematic)
+            if (!isKinematic)
             {
-                return;
-            }
-            switch (mode)
-            {
-                case ForceMode.Force:
-                    m_Accel += force / mass;
-                    break;
-                case ForceMode.Acceleration:
-                    m_Accel += force;
-                    break;
-                case ForceMode.Impulse:
-                    velocity += force / mass;
-                    break;
-                case ForceMode.VelocityChange:
-                    velocity += force;
-                    break;
+                Apply(mode == ForceMode.Force || mode == ForceMode.Impulse ? force / mass : force, mode, ref m_Accel, false);
             }
         }
 
@@ -351,20 +298,22 @@ namespace UnityEngine
             }
             Vector3 inertia = Inertia();
             Vector3 perInertia = new Vector3(torque.x / inertia.x, torque.y / inertia.y, torque.z / inertia.z);
-            switch (mode)
+            Apply(mode == ForceMode.Force || mode == ForceMode.Impulse ? perInertia : torque, mode, ref m_AngularAccel, true);
+        }
+
+        private void Apply(Vector3 change, ForceMode mode, ref Vector3 gathered, bool angular)
+        {
+            if (mode == ForceMode.Force || mode == ForceMode.Acceleration)
             {
-                case ForceMode.Force:
-                    m_AngularAccel += perInertia;
-                    break;
-                case ForceMode.Acceleration:
-                    m_AngularAccel += torque;
-                    break;
-                case ForceMode.Impulse:
-                    angularVelocity += perInertia;
-                    break;
-                case ForceMode.VelocityChange:
-                    angularVelocity += torque;
-                    break;
+                gathered += change;
+            }
+            else if (angular)
+            {
+                angularVelocity += change;
+            }
+            else
+            {
+                velocity += change;
             }
         }
 
@@ -425,10 +374,7 @@ namespace UnityEngine
         }
 
         // Zeroes the axes whose bits (2, 4, 8 for x, y, z) are set.
-        private static Vector3 Freeze(Vector3 v, int bits)
-        {
-            return new Vector3((bits & 2) != 0 ? 0f : v.x, (bits & 4) != 0 ? 0f : v.y, (bits & 8) != 0 ? 0f : v.z);
-        }
+        private static Vector3 Freeze(Vector3 v, int bits) => new Vector3((bits & 2) != 0 ? 0f : v.x, (bits & 4) != 0 ? 0f : v.y, (bits & 8) != 0 ? 0f : v.z);
     }
 
     [RequireComponent(typeof(Rigidbody))]
@@ -491,14 +437,10 @@ namespace UnityEngine
         private static GameObject s_Pressed;
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, out hitInfo);
-        }
+            => Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, out hitInfo);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(origin, direction, 0f, maxDistance, layerMask, out hitInfo);
-        }
+            => Cast(origin, direction, 0f, maxDistance, layerMask, out hitInfo);
 
         public static bool SphereCast(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
@@ -507,9 +449,7 @@ namespace UnityEngine
         }
 
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(origin, direction, radius, maxDistance, layerMask, out hitInfo);
-        }
+            => Cast(origin, direction, radius, maxDistance, layerMask, out hitInfo);
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
         {
@@ -656,10 +596,7 @@ namespace UnityEngine
             }
         }
 
-        private static bool Live(Collider c)
-        {
-            return c != null && c.enabled && c.gameObject.activeInHierarchy;
-        }
+        private static bool Live(Collider c) => c != null && c.enabled && c.gameObject.activeInHierarchy;
 
         private static bool Overlap(Bounds a, Bounds b)
         {
@@ -713,22 +650,12 @@ namespace UnityEngine
                     now.Message("OnMouseDown", null);
                 }
             }
-            if (s_Pressed != null)
+            // OnMouseUp goes to the object that got OnMouseDown, wherever the mouse is now.
+            if (s_Pressed != null && !Input.GetKey(KeyCode.Mouse0))
             {
-                if (Input.GetKeyUp(KeyCode.Mouse0) || !Input.GetKey(KeyCode.Mouse0))
-                {
-                    GameObject pressed = s_Pressed;
-                    s_Pressed = null;
-                    pressed.Message("OnMouseUp", null);
-                    if (pressed == now)
-                    {
-                        pressed.Message("OnMouseUpAsButton", null);
-                    }
-                }
-                else if (!Input.GetKeyDown(KeyCode.Mouse0))
-                {
-                    s_Pressed.Message("OnMouseDrag", null);
-                }
+                GameObject pressed = s_Pressed;
+                s_Pressed = null;
+                pressed.Message("OnMouseUp", null);
             }
         }
 
@@ -749,20 +676,11 @@ namespace UnityEngine
                 this.b = b;
             }
 
-            public bool Equals(Pair o)
-            {
-                return ReferenceEquals(a, o.a) && ReferenceEquals(b, o.b) || ReferenceEquals(a, o.b) && ReferenceEquals(b, o.a);
-            }
+            public bool Equals(Pair o) => ReferenceEquals(a, o.a) && ReferenceEquals(b, o.b) || ReferenceEquals(a, o.b) && ReferenceEquals(b, o.a);
 
-            public override bool Equals(object obj)
-            {
-                return obj is Pair && Equals((Pair)obj);
-            }
+            public override bool Equals(object obj) => obj is Pair && Equals((Pair)obj);
 
-            public override int GetHashCode()
-            {
-                return RuntimeHelpers.GetHashCode(a) ^ RuntimeHelpers.GetHashCode(b);
-            }
+            public override int GetHashCode() => RuntimeHelpers.GetHashCode(a) ^ RuntimeHelpers.GetHashCode(b);
         }
     }
 
@@ -770,20 +688,11 @@ namespace UnityEngine
     // normal n), 0 for a miss and -1 when the start lies inside the shape (never hit, as in Unity).
     internal static class Geometry
     {
-        internal static Vector3 Abs(Vector3 v)
-        {
-            return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
-        }
+        internal static Vector3 Abs(Vector3 v) => new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
 
-        internal static float Comp(Vector3 v, int i)
-        {
-            return i == 0 ? v.x : i == 1 ? v.y : v.z;
-        }
+        internal static float Comp(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
 
-        internal static Vector3 Unit(int i)
-        {
-            return i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward;
-        }
+        internal static Vector3 Unit(int i) => i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward;
 
         internal static Bounds BoundsOf(Shape s)
         {
@@ -811,15 +720,9 @@ namespace UnityEngine
             }
         }
 
-        private static Vector3 Min(Vector3 a, Vector3 b)
-        {
-            return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
-        }
+        private static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
 
-        private static Vector3 Max(Vector3 a, Vector3 b)
-        {
-            return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
-        }
+        private static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
 
         // The nearest hit of a sphere of radius r moving from o along the unit direction d. The sphere
         // against a shape is the centre against the shape grown by r (its Minkowski sum), built here

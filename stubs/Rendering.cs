@@ -180,9 +180,9 @@ namespace UnityEngine
                     b.Lathe(profile, 24);
                     break;
                 default:
-                    b.Lathe(new List<Vector3> { new Vector3(0f, 1f, 1f), new Vector3(0.5f, 1f, 1f) }, 24);
+                    b.Lathe(new List<Vector3> { new Vector3(0f, 1f, 90f), new Vector3(0.5f, 1f, 90f) }, 24);
                     b.Lathe(new List<Vector3> { new Vector3(0.5f, 1f, 0f), new Vector3(0.5f, -1f, 0f) }, 24);
-                    b.Lathe(new List<Vector3> { new Vector3(0.5f, -1f, -1f), new Vector3(0f, -1f, -1f) }, 24);
+                    b.Lathe(new List<Vector3> { new Vector3(0.5f, -1f, -90f), new Vector3(0f, -1f, -90f) }, 24);
                     break;
             }
             Mesh mesh = new Mesh();

@@ -549,7 +549,7 @@ namespace Essential_Kit
             }
             else
             {
-                if (hitObject.GetComponent(UI_3d_Beh.name))
+                if (hitObject.GetComponent(UI_3d_Beh.GetType().Name))
                     return true;
                 else
                     return false;

@@ -996,7 +996,7 @@ namespace Essential_Kit
                                     {
                                         if (sender)
                                         {
-                                            _cameraCache = etEventSector.etEvent_catTransform_TargetTransform.transform;
+                                            _cameraCache = sender.transform;
                                         }
                                     }
                                     Vector3 _CachedPos = _cameraCache.position;

@@ -436,7 +436,7 @@ namespace Essential_Kit
 					if (RotationManager.KeyFromOptionsRegistry)
 					{
 						Vector3 RotationValues = Vector3.zero;
-						if (Input.GetKey(RotationManager.RightKey))
+						if (Input.GetKey(RotationManager.RightKeyCustom))
 						{
 							RotationValues.y = 1;
 							// The right key mirrors x to negative and the left key mirrors it back
@@ -449,7 +449,7 @@ namespace Essential_Kit
                             }
 							
 						}
-						if (Input.GetKey(RotationManager.LeftKey))
+						if (Input.GetKey(RotationManager.LeftKeyCustom))
 						{
 							RotationValues.y = -1;
 							if (RotationManager.RotateImmediately && RotationValues.y != 0 && ObjToSet.transform.localScale.x < 0)
@@ -502,7 +502,7 @@ namespace Essential_Kit
 							}
 
 						}
-						if (Input.GetKey(RotationManager.LeftKey))
+						if (Input.GetKey(RotationManager.LeftKeyCustom))
 						{
 							RotationValues.x = -1;
 							if (RotationManager.RotateImmediately && RotationValues.x != 0 && ObjToSet.transform.localScale.y < 0)

@@ -72,11 +72,17 @@ namespace MeshTracker
             yield return null;
         }
         public void PUBLIC_SimulateFluid() { StartCoroutine(FluidSimulation()); }
-        public void PUBLIC_SimulateFluid(Vector3 StartPosition, Quaternion StartRotation) { StartCoroutine(FluidSimulation()); }
+        public void PUBLIC_SimulateFluid(Vector3 StartPosition, Quaternion StartRotation) { transform.position = StartPosition; transform.rotation = StartRotation; StartCoroutine(FluidSimulation()); }
 
         public void PUBLIC_SimulateFluid(Vector3 StartPosition, Quaternion StartRotation, float Speed, float Drag, float StartSize, float EndSize)
         {
-
+            transform.position = StartPosition;
+            transform.rotation = StartRotation;
+            FluidSpeed = Speed;
+            priv_fluidSpeed = FluidSpeed;
+            FluidDrag = Drag;
+            FluidStartSize = StartSize;
+            FluidEndSize = EndSize;
             StartCoroutine(FluidSimulation());
         }
 
