@@ -11,11 +11,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position { get; set; }
-
-        public PointerEventData()
-        {
-        }
+        internal Vector2 position { get; set; }
 
         public PointerEventData(Vector2 position)
         {
@@ -44,8 +40,8 @@ namespace UnityEngine.EventSystems
         Cancel = 16
     }
 
-    // The host plays the event system's part: it calls OnBeginDrag, OnDrag, OnEndDrag and the
-    // pointer handlers, and the entries of that type run.
+    // The host plays the event system's part: it calls OnBeginDrag and OnEndDrag, and the entries
+    // of that type run.
     public class EventTrigger : MonoBehaviour
     {
         [Serializable]
@@ -85,14 +81,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
-        public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
-        public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
-        public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
-        public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
         public virtual void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
-        public virtual void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
         public virtual void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
-        public virtual void OnDrop(PointerEventData eventData) { Execute(EventTriggerType.Drop, eventData); }
     }
 }

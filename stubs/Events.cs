@@ -22,17 +22,7 @@ namespace UnityEngine.Events
             }
         }
 
-        internal void RemoveCall(Delegate call)
-        {
-            m_Listeners.RemoveAll(d => d.Equals(call));
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
-
-        // A snapshot: listeners added or removed while the event runs take effect next time.
+        // A snapshot: listeners added while the event runs take effect next time.
         internal Delegate[] Calls()
         {
             return m_Listeners.ToArray();
@@ -45,11 +35,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
         }
 
         public void Invoke()
@@ -69,12 +54,7 @@ namespace UnityEngine.Events
             AddCall(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
-        }
-
-        public void Invoke(T0 arg0)
+        internal void Invoke(T0 arg0)
         {
             foreach (Delegate call in Calls())
             {

@@ -120,11 +120,6 @@ namespace UnityEngine
             return GetKeyDown(KeyCode.Mouse0 + button);
         }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return GetKeyUp(KeyCode.Mouse0 + button);
-        }
-
         internal static void EndFrame()
         {
             s_Down.Clear();
@@ -221,11 +216,6 @@ namespace UnityEngine
             s_Random = new System.Random(seed);
         }
 
-        public static float value
-        {
-            get { return (float)s_Random.NextDouble(); }
-        }
-
         public static int Range(int minInclusive, int maxExclusive)
         {
             if (minInclusive == maxExclusive)
@@ -259,11 +249,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message)
-        {
-            Console.WriteLine(message);
-        }
-
-        public static void LogWarning(object message)
         {
             Console.WriteLine(message);
         }

@@ -102,7 +102,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         private int m_Samples;
-        private int m_Channels;
         private int m_Frequency;
 
         private AudioClip()
@@ -120,7 +119,6 @@ namespace UnityEngine
             AudioClip clip = new AudioClip();
             clip.name = name ?? "";
             clip.m_Samples = lengthSamples;
-            clip.m_Channels = channels;
             clip.m_Frequency = frequency;
             return clip;
         }
@@ -129,21 +127,6 @@ namespace UnityEngine
         {
             get { return (float)m_Samples / m_Frequency; }
         }
-
-        public int samples
-        {
-            get { return m_Samples; }
-        }
-
-        public int channels
-        {
-            get { return m_Channels; }
-        }
-
-        public int frequency
-        {
-            get { return m_Frequency; }
-        }
     }
 
     public sealed class AudioSource : Behaviour
@@ -151,7 +134,6 @@ namespace UnityEngine
         private AudioClip m_Clip;
         private float m_Pitch = 1f;
         private float m_Volume = 1f;
-        private bool m_Loop;
         private bool m_Playing;
         private float m_PlayStart;
 
@@ -181,12 +163,6 @@ namespace UnityEngine
             set { m_Volume = Mathf.Clamp01(value); }
         }
 
-        public bool loop
-        {
-            get { return m_Loop; }
-            set { m_Loop = value; }
-        }
-
         // Plays the clip from its start; a disabled or inactive source can't play.
         public void Play()
         {
@@ -198,12 +174,7 @@ namespace UnityEngine
             m_PlayStart = Engine.time;
         }
 
-        public void Stop()
-        {
-            m_Playing = false;
-        }
-
-        // The clip plays for its length at the current pitch; a looping clip until stopped.
+        // The clip plays for its length at the current pitch.
         public bool isPlaying
         {
             get
@@ -213,7 +184,7 @@ namespace UnityEngine
                     return false;
                 }
                 float speed = Math.Abs(m_Pitch);
-                return m_Loop || speed == 0f || (Engine.time - m_PlayStart) * speed < m_Clip.length - 1e-4f;
+                return speed == 0f || (Engine.time - m_PlayStart) * speed < m_Clip.length - 1e-4f;
             }
         }
     }

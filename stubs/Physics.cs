@@ -28,15 +28,6 @@ namespace UnityEngine
         FreezeAll = 126
     }
 
-    [Flags]
-    public enum CollisionFlags
-    {
-        None = 0,
-        Sides = 1,
-        Above = 2,
-        Below = 4
-    }
-
     // A collider's shape in world space: a box, a capsule (a sphere when both ends meet) or triangles.
     internal sealed class Shape
     {
@@ -53,11 +44,11 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
+        public bool isTrigger { internal get; set; }
 
         public Bounds bounds => Geometry.BoundsOf(GetShape());
 
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        internal Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         internal virtual Shape GetShape() => new Shape { kind = Shape.Capsule, center = transform.position, p0 = transform.position, p1 = transform.position };
 
@@ -87,7 +78,7 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
+        public Vector3 center { get; internal set; }
         public Vector3 size { get; set; } = Vector3.one;
 
         internal override void OnAdded()
@@ -118,8 +109,8 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        public Vector3 center { get; internal set; }
+        internal float radius { get; set; } = 0.5f;
 
         internal override void OnAdded()
         {
@@ -142,10 +133,10 @@ namespace UnityEngine
 
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
+        public Vector3 center { get; internal set; }
+        internal float radius { get; set; } = 0.5f;
+        internal float height { get; set; } = 2f;
+        internal int direction { get; set; } = 1;
 
         internal override void OnAdded()
         {
@@ -164,7 +155,7 @@ namespace UnityEngine
 
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh { get; set; }
+        public Mesh sharedMesh { internal get; set; }
 
         internal override void OnAdded()
         {
@@ -206,15 +197,14 @@ namespace UnityEngine
 
     public class CharacterController : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
+        internal Vector3 center { get; set; }
+        internal float radius { get; set; } = 0.5f;
+        internal float height { get; set; } = 2f;
 
         // Plain: the controller moves by the whole offset, without collision response.
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
             transform.position = transform.position + motion;
-            return CollisionFlags.None;
         }
 
         internal override Shape GetShape() => CapsuleShape(center, Math.Abs(radius), Math.Abs(height), 1);
@@ -225,15 +215,11 @@ namespace UnityEngine
         internal Collision(Collider other)
         {
             collider = other;
-            rigidbody = other.attachedRigidbody;
         }
 
-        public Collider collider { get; private set; }
-        public Rigidbody rigidbody { get; private set; }
+        internal Collider collider { get; private set; }
 
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public struct RaycastHit
@@ -243,7 +229,7 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
 
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+        internal Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 
         // As in Unity: the rigidbody's transform when the collider belongs to one, else the collider's.
         public Transform transform
@@ -263,21 +249,21 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         private float m_Mass = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
+        public float drag { internal get; set; }
+        public float angularDrag { internal get; set; } = 0.05f;
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
+        internal Vector3 angularVelocity { get; set; }
         public RigidbodyConstraints constraints { get; set; }
-        public float maxAngularVelocity { get; set; } = 7f;
+        internal float maxAngularVelocity { get; set; } = 7f;
         // Accelerations gathered since the last fixed step (forces already divided by mass).
         internal Vector3 m_Accel;
         internal Vector3 m_AngularAccel;
 
         public float mass
         {
-            get { return m_Mass; }
+            internal get { return m_Mass; }
             set { m_Mass = Math.Max(1e-7f, value); }
         }
 
@@ -381,9 +367,9 @@ namespace UnityEngine
     public class Joint : Component
     {
         public Rigidbody connectedBody { get; set; }
-        public Vector3 anchor { get; set; }
-        public Vector3 connectedAnchor { get; set; }
-        public bool autoConfigureConnectedAnchor { get; set; } = true;
+        public Vector3 anchor { internal get; set; }
+        public Vector3 connectedAnchor { internal get; set; }
+        public bool autoConfigureConnectedAnchor { internal get; set; } = true;
         internal bool m_Configured;
 
         internal Vector3 ConnectedPoint()
@@ -404,8 +390,8 @@ namespace UnityEngine
 
     public class SpringJoint : Joint
     {
-        public float spring { get; set; } = 10f;
-        public float damper { get; set; } = 0.2f;
+        public float spring { internal get; set; } = 10f;
+        public float damper { internal get; set; } = 0.2f;
 
         internal override void Step(float dt)
         {

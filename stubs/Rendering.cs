@@ -11,8 +11,6 @@ namespace UnityEngine
         private Vector3[] m_Normals = new Vector3[0];
         private Vector2[] m_Uv = new Vector2[0];
         private Bounds m_Bounds;
-        // The component this mesh is the instance copy of (MeshFilter.mesh), if any.
-        internal Component m_Owner;
 
         public Mesh()
         {
@@ -77,15 +75,9 @@ namespace UnityEngine
             set { m_Uv = Attribute(value, "uv") ?? m_Uv; }
         }
 
-        public int vertexCount
-        {
-            get { return m_Vertices.Length; }
-        }
-
-        public Bounds bounds
+        internal Bounds bounds
         {
             get { return m_Bounds; }
-            set { m_Bounds = value; }
         }
 
         private T[] Attribute<T>(T[] value, string what)
@@ -146,7 +138,6 @@ namespace UnityEngine
             copy.m_Triangles = (int[])m_Triangles.Clone();
             copy.m_Normals = (Vector3[])m_Normals.Clone();
             copy.m_Uv = (Vector2[])m_Uv.Clone();
-            copy.m_Owner = null;
             return copy;
         }
 
@@ -316,38 +307,11 @@ namespace UnityEngine
             get { return m_Mesh; }
             set { m_Mesh = value; }
         }
-
-        // The first read makes a copy of the shared mesh that belongs to this filter alone.
-        public Mesh mesh
-        {
-            get
-            {
-                if (Alive(m_Mesh) && !ReferenceEquals(m_Mesh.m_Owner, this))
-                {
-                    Mesh copy = (Mesh)m_Mesh.InternalClone();
-                    copy.name = m_Mesh.name + " Instance";
-                    copy.m_Owner = this;
-                    m_Mesh = copy;
-                }
-                return m_Mesh;
-            }
-            set
-            {
-                m_Mesh = value;
-            }
-        }
     }
 
     public class Renderer : Component
     {
-        private bool m_Enabled = true;
         private Material m_Material;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
-        }
 
         public Material sharedMaterial
         {
@@ -380,37 +344,16 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         private Sprite m_Sprite;
-        private Color m_Color = Color.white;
 
         public Sprite sprite
         {
-            get { return m_Sprite; }
             set { m_Sprite = value; }
-        }
-
-        public Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
         }
     }
 
     public class LineRenderer : Renderer
     {
         private Vector3[] m_Positions = new Vector3[2];
-        private bool m_UseWorldSpace = true;
-
-        public int positionCount
-        {
-            get { return m_Positions.Length; }
-            set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
-        }
-
-        public bool useWorldSpace
-        {
-            get { return m_UseWorldSpace; }
-            set { m_UseWorldSpace = value; }
-        }
 
         public void SetPosition(int index, Vector3 position)
         {
@@ -435,7 +378,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private Shader m_Shader;
         private Color m_Color = Color.white;
         private Texture m_MainTexture;
         // The renderer this material is the instance copy of (Renderer.material), if any.
@@ -443,21 +385,13 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            m_Shader = shader;
         }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             name = source.name;
-            m_Shader = source.m_Shader;
             m_Color = source.m_Color;
             m_MainTexture = source.m_MainTexture;
-        }
-
-        public Shader shader
-        {
-            get { return m_Shader; }
-            set { m_Shader = value; }
         }
 
         public Color color
@@ -510,7 +444,7 @@ namespace UnityEngine
         internal int m_Width;
         internal int m_Height;
 
-        protected Texture()
+        internal Texture()
         {
         }
 
@@ -536,29 +470,13 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        private Texture2D m_Texture;
-        private Rect m_Rect;
-
         private Sprite()
         {
         }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            Sprite sprite = new Sprite();
-            sprite.m_Texture = texture;
-            sprite.m_Rect = rect;
-            return sprite;
-        }
-
-        public Texture2D texture
-        {
-            get { return m_Texture; }
-        }
-
-        public Rect rect
-        {
-            get { return m_Rect; }
+            return new Sprite();
         }
     }
 
@@ -569,13 +487,11 @@ namespace UnityEngine
 
         public string text
         {
-            get { return m_Text; }
             set { m_Text = value; }
         }
 
         public Color color
         {
-            get { return m_Color; }
             set { m_Color = value; }
         }
     }
@@ -583,8 +499,6 @@ namespace UnityEngine
     // Editor drawing: nothing is drawn in the stand-in.
     public static class Gizmos
     {
-        public static Color color { get; set; } = Color.white;
-
         public static void DrawWireCube(Vector3 center, Vector3 size)
         {
         }

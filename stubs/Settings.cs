@@ -89,7 +89,6 @@ namespace UnityEngine
         public static bool fullScreen
         {
             get { return s_FullScreen; }
-            set { s_FullScreen = value; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)

@@ -70,7 +70,6 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         public Vector3 localEulerAngles
@@ -258,7 +257,7 @@ namespace UnityEngine
             return rotation * direction;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 direction)
+        internal Vector3 InverseTransformDirection(Vector3 direction)
         {
             return Quaternion.Inverse(rotation) * direction;
         }
@@ -294,7 +293,7 @@ namespace UnityEngine
             set { m_FieldOfView = value; }
         }
 
-        public float nearClipPlane { get; set; } = 0.3f;
+        internal float nearClipPlane { get; set; } = 0.3f;
 
         public static Camera main
         {

@@ -40,7 +40,6 @@ namespace UnityEngine.UI
 
         public Sprite sprite
         {
-            get { return m_Sprite; }
             set { m_Sprite = value; }
         }
     }
@@ -57,7 +56,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
     }
 
@@ -77,18 +75,6 @@ namespace UnityEngine.UI
         private float m_MinValue = 0f;
         private float m_MaxValue = 1f;
         private float m_Value;
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; m_Value = Clamp(m_Value); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; m_Value = Clamp(m_Value); }
-        }
 
         public virtual float value
         {
@@ -110,11 +96,6 @@ namespace UnityEngine.UI
         public class OptionData
         {
             private string m_Text;
-            private Sprite m_Image;
-
-            public OptionData()
-            {
-            }
 
             public OptionData(string text)
             {
@@ -124,13 +105,6 @@ namespace UnityEngine.UI
             public string text
             {
                 get { return m_Text; }
-                set { m_Text = value; }
-            }
-
-            public Sprite image
-            {
-                get { return m_Image; }
-                set { m_Image = value; }
             }
         }
 
@@ -158,7 +132,6 @@ namespace UnityEngine.UI
         public Text captionText
         {
             get { return m_CaptionText; }
-            set { m_CaptionText = value; RefreshShownValue(); }
         }
 
         // Kept within the options; with no options there is nothing to choose and the value stays.
@@ -176,7 +149,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public void RefreshShownValue()
+        internal void RefreshShownValue()
         {
             if (m_CaptionText == null)
             {
