@@ -178,13 +178,8 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
         {
-            this.name = name;
-            bool rect = components.Contains(typeof(RectTransform));
-            m_Transform = rect ? new RectTransform() : new Transform();
-            Attach(m_Transform);
-            Engine.objects.Add(this);
             foreach (Type t in components)
             {
                 if (t != typeof(RectTransform) && t != typeof(Transform))
@@ -242,28 +237,7 @@ namespace UnityEngine
             {
                 return;
             }
-            List<Behaviour> before = Engine.BehavioursIn(this).Where(b => b.gameObject.activeInHierarchy).ToList();
-            m_ActiveSelf = value;
-            if (value)
-            {
-                foreach (Behaviour b in Engine.BehavioursIn(this))
-                {
-                    if (b.gameObject.activeInHierarchy && !before.Contains(b))
-                    {
-                        Engine.Activated(b);
-                    }
-                }
-            }
-            else
-            {
-                foreach (Behaviour b in before)
-                {
-                    if (!b.gameObject.activeInHierarchy)
-                    {
-                        Engine.Deactivated(b);
-                    }
-                }
-            }
+            Engine.ChangeActivity(this, () => m_ActiveSelf = value);
         }
 
         public T AddComponent<T>() where T : Component
@@ -280,19 +254,6 @@ namespace UnityEngine
                 {
                     AddComponent(req.m_Type);
                 }
-            }
-            if (type == typeof(RectTransform) || type == typeof(Transform))
-            {
-                if (type == typeof(RectTransform) && !(m_Transform is RectTransform))
-                {
-                    RectTransform rt = new RectTransform();
-                    rt.m_GameObject = this;
-                    m_Transform.CopyInto(rt);
-                    m_Components[m_Components.IndexOf(m_Transform)] = rt;
-                    m_Transform.m_Destroyed = true;
-                    m_Transform = rt;
-                }
-                return m_Transform;
             }
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
@@ -497,18 +458,7 @@ namespace UnityEngine
         public bool enabled
         {
             get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value)
-                {
-                    return;
-                }
-                m_Enabled = value;
-                if (m_GameObject != null && m_GameObject.activeInHierarchy && m_Awoken)
-                {
-                    Engine.CallIfPresent(this, value ? "OnEnable" : "OnDisable");
-                }
-            }
+            set { m_Enabled = value; }
         }
 
         internal bool isActiveAndEnabled

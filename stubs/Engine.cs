@@ -70,13 +70,6 @@ namespace UnityEngine
                     }
                 }
                 ResumeCoroutines(false);
-            }
-            foreach (MonoBehaviour mb in Running())
-            {
-                CallIfPresent(mb, "LateUpdate");
-            }
-            if (playing)
-            {
                 ResumeCoroutines(true);
             }
             foreach (KeyValuePair<Object, float> d in s_Destroys.Where(d => d.Value <= time + 1e-4f).ToList())
@@ -188,6 +181,26 @@ namespace UnityEngine
             return list;
         }
 
+        // Runs a change to the hierarchy and gives the behaviours whose object became active or
+        // inactive by it their Awake or their stop.
+        internal static void ChangeActivity(GameObject root, Action change)
+        {
+            List<Behaviour> before = BehavioursIn(root).Where(b => b.gameObject.activeInHierarchy).ToList();
+            change();
+            foreach (Behaviour b in BehavioursIn(root))
+            {
+                bool now = b.gameObject.activeInHierarchy;
+                if (now && !before.Contains(b))
+                {
+                    Activated(b);
+                }
+                else if (!now && before.Contains(b))
+                {
+                    Deactivated(b);
+                }
+            }
+        }
+
         private static void Collect(GameObject go, List<Behaviour> list)
         {
             list.AddRange(go.m_Components.OfType<MonoBehaviour>());
@@ -216,10 +229,6 @@ namespace UnityEngine
                 mb.m_Awoken = true;
                 CallIfPresent(mb, "Awake");
             }
-            if (mb.m_Enabled && Object.Alive(mb))
-            {
-                CallIfPresent(mb, "OnEnable");
-            }
         }
 
         internal static void Deactivated(Behaviour b)
@@ -227,10 +236,6 @@ namespace UnityEngine
             if (!(b is MonoBehaviour mb))
             {
                 return;
-            }
-            if (mb.m_Awoken && mb.m_Enabled)
-            {
-                CallIfPresent(mb, "OnDisable");
             }
             foreach (Coroutine co in mb.m_Coroutines.ToArray())
             {
@@ -281,14 +286,6 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mb)
             {
-                if (mb.m_Awoken && c.gameObject.activeInHierarchy)
-                {
-                    if (mb.m_Enabled)
-                    {
-                        CallIfPresent(mb, "OnDisable");
-                    }
-                    CallIfPresent(mb, "OnDestroy");
-                }
                 foreach (Coroutine co in mb.m_Coroutines.ToArray())
                 {
                     mb.StopCoroutine(co);
@@ -349,9 +346,8 @@ namespace UnityEngine
                 catch (Exception e)
                 {
                     Debug.LogError(e);
-                    more = false;
-                    co.m_Stack.Clear();
-                    co.m_Stack.Push(top);
+                    co.m_Owner.StopCoroutine(co);
+                    return;
                 }
                 co.m_YieldFrame = s_Frame;
                 if (!more)
@@ -604,10 +600,6 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Fields(from.GetType(), all))
             {
-                if (f.IsInitOnly && !all)
-                {
-                    continue;
-                }
                 f.SetValue(to, Copy(f.GetValue(from), map, depth));
             }
         }
@@ -640,10 +632,7 @@ namespace UnityEngine
                 {
                     ((Behaviour)p.Value).m_Enabled = b.m_Enabled;
                 }
-                if (!engine)
-                {
-                    Serializer.ApplyDefaults(p.Value);
-                }
+                Serializer.ApplyDefaults(p.Value);
             }
             Transform src = srcRoot.transform;
             Transform t = root.transform;

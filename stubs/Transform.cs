@@ -17,19 +17,6 @@ namespace UnityEngine
             other.m_LocalPosition = m_LocalPosition;
             other.m_LocalRotation = m_LocalRotation;
             other.m_LocalScale = m_LocalScale;
-            if (ReferenceEquals(other.m_GameObject, m_GameObject))
-            {
-                other.m_Parent = m_Parent;
-                if (m_Parent != null)
-                {
-                    m_Parent.m_Children[m_Parent.m_Children.IndexOf(this)] = other;
-                }
-                other.m_Children.AddRange(m_Children);
-                foreach (Transform child in m_Children)
-                {
-                    child.m_Parent = other;
-                }
-            }
         }
 
         public Vector3 localPosition
@@ -115,42 +102,25 @@ namespace UnityEngine
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             Vector3 worldScale = lossyScale;
-            List<Behaviour> wasActive = new List<Behaviour>();
-            foreach (Behaviour b in Engine.BehavioursIn(gameObject))
+            Engine.ChangeActivity(gameObject, () =>
             {
-                if (b.gameObject.activeInHierarchy)
+                if (m_Parent != null)
                 {
-                    wasActive.Add(b);
+                    m_Parent.m_Children.Remove(this);
                 }
-            }
-            if (m_Parent != null)
-            {
-                m_Parent.m_Children.Remove(this);
-            }
-            m_Parent = newParent;
-            if (newParent != null)
-            {
-                newParent.m_Children.Add(this);
-            }
-            if (worldPositionStays)
-            {
-                position = worldPosition;
-                rotation = worldRotation;
-                Vector3 parentScale = newParent == null ? Vector3.one : newParent.lossyScale;
-                m_LocalScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
-            }
-            foreach (Behaviour b in Engine.BehavioursIn(gameObject))
-            {
-                bool now = b.gameObject.activeInHierarchy;
-                if (now && !wasActive.Contains(b))
+                m_Parent = newParent;
+                if (newParent != null)
                 {
-                    Engine.Activated(b);
+                    newParent.m_Children.Add(this);
                 }
-                else if (!now && wasActive.Contains(b))
+                if (worldPositionStays)
                 {
-                    Engine.Deactivated(b);
+                    position = worldPosition;
+                    rotation = worldRotation;
+                    Vector3 parentScale = newParent == null ? Vector3.one : newParent.lossyScale;
+                    m_LocalScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
                 }
-            }
+            });
         }
 
         private static float Divide(float a, float b)
