@@ -160,7 +160,10 @@ public sealed class GameScene
         hole.name = "Hole";
         hole.transform.SetParent(prefabs.transform, false);
         hole.transform.localScale = Vector3.one * 0.05f;
-        MeshTracker_Track.mmt_TrackLayer dent = hole.AddComponent<MeshTracker_Track>().TrackLayer[0];
+        MeshTracker_Track track = hole.AddComponent<MeshTracker_Track>();
+        // Reaches only the surface the hole sits on, not through the ship to another hole below.
+        track.mmt_RaycastDistance = 0.03f;
+        MeshTracker_Track.mmt_TrackLayer dent = track.TrackLayer[0];
         dent.mmt_Size = 0.03f;
         dent.mmt_Depth = 0.01f;
         EssKIT_EventTrigger fix = hole.AddComponent<EssKIT_EventTrigger>();

@@ -104,7 +104,6 @@ public class MeshTrackerTests : EngineTest
         floor.transform.localScale = new Vector3(4f, 1f, 4f);
         MeshTracker_Track cursor = new GameObject("Cursor").AddComponent<MeshTracker_Track>();
         cursor.transform.position = new Vector3(1f, 1.2f, 0.5f);
-        cursor.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
         Frames(1);
         Near(new Vector3(1f, 0.5f, 0.5f), cursor.mmt_HitLocationHistory);
         MeshTracker_FluidEffect template = Fluid(Vector3.up * 9f, Quaternion.identity, false);
@@ -149,15 +148,15 @@ public class MeshTrackerTests : EngineTest
         GameObject body = Object.Instantiate(template);
         body.SetActive(true);
         MeshTracker_Track track = new GameObject("Track").AddComponent<MeshTracker_Track>();
-        track.transform.position = new Vector3(0f, 0f, -1f);
+        track.transform.position = new Vector3(0f, 1f, 0f);
         track.TrackLayer[0].mmt_Size = 0.3f;
         // Its own collider in the way is passed over.
         GameObject own = GameObject.CreatePrimitive(PrimitiveType.Cube);
         own.transform.SetParent(track.transform, false);
-        own.transform.localPosition = new Vector3(0f, 0f, 0.2f);
+        own.transform.localPosition = new Vector3(0f, -0.2f, 0f);
         own.transform.localScale = Vector3.one * 0.1f;
         Frames(30);
-        Near(new Vector3(0f, 0f, -0.5f), track.mmt_HitLocationHistory);
+        Near(new Vector3(0f, 0.5f, 0f), track.mmt_HitLocationHistory);
         Mesh pressed = body.GetComponent<MeshFilter>().sharedMesh;
         Assert.NotSame(shared, pressed);
         Assert.Equal(before, shared.vertices);
@@ -166,42 +165,43 @@ public class MeshTrackerTests : EngineTest
         Assert.All(before.Where(p => Vector3.Distance(p, hit) >= 0.3f), p => Assert.Contains(p, after));
         // Within the size: along the cast only, the most at the centre, never past the depth.
         float[] sinks = Enumerable.Range(0, before.Length).Where(i => Vector3.Distance(before[i], hit) < 0.3f)
-            .OrderBy(i => Vector3.Distance(before[i], hit)).Select(i => after[i].z - before[i].z).ToArray();
+            .OrderBy(i => Vector3.Distance(before[i], hit)).Select(i => before[i].y - after[i].y).ToArray();
         Assert.Equal(0.1f, sinks[0], 4);
         Assert.True(sinks[sinks.Length - 1] < 0.03f);
         for (int i = 1; i < sinks.Length; i++)
         {
             Assert.InRange(sinks[i], 0f, sinks[i - 1] + 1e-5f);
         }
-        Assert.Equal(before.Select(p => new Vector2(p.x, p.y)), after.Select(p => new Vector2(p.x, p.y)));
-        Assert.Equal(before.Where(p => p.z >= 0f), after.Where(p => p.z >= 0f));
+        Assert.Equal(before.Select(p => new Vector2(p.x, p.z)), after.Select(p => new Vector2(p.x, p.z)));
+        Assert.Equal(before.Where(p => p.y <= 0f), after.Where(p => p.y <= 0f));
     }
 
     [Fact]
-    public void Track_FluidBlobPressesNarrowingTrail()
+    public void Track_FluidBlobsPressNarrowingTrailsFromCursorHit()
     {
-        // The floor slides under a blob that sinks slowly toward it: the track draws a line on it.
         GameObject floor = GameObject.CreatePrimitive(PrimitiveType.Plane);
         floor.AddComponent<MeshTracker_Object>();
         floor.transform.localScale = new Vector3(0.3f, 1f, 0.3f);
-        MeshTracker_FluidEffect blob = Fluid(new Vector3(0f, 0.9f, 0f), Quaternion.Euler(90f, 0f, 0f));
-        blob.FluidSpeed = 1f;
-        blob.FluidDrag = 1f;
-        for (int i = 0; i < 55; i++)
-        {
-            Engine.Frame(Dt);
-            floor.transform.position += Vector3.right * Dt;
-        }
-        Assert.False(blob);
+        MeshTracker_Track cursor = new GameObject("Cursor").AddComponent<MeshTracker_Track>();
+        cursor.transform.position = new Vector3(0.3f, 0.5f, 0f);
+        MeshTracker_FluidEffect template = Fluid(Vector3.up * 9f, Quaternion.identity, false);
+        template.GetComponent<MeshTracker_Track>().TrackLayer[0].mmt_Size = 1f;
+        template.FluidSpeed = 2f;
+        template.FluidDrag = 2f;
+        template.PUBLIC_CursorIsSender(true);
+        template.PUBLIC_BlobEffect_Count(4);
+        Frames(1);
+        Near(new Vector3(0.3f, 0f, 0f), cursor.mmt_HitLocationHistory);
+        template.PUBLIC_InstantiateFluidAndSimulateFluid_Effect_Blob(cursor.transform);
+        Frames(60);
+        Assert.Empty(Clones(template));
         Vector3[] v = floor.GetComponent<MeshFilter>().sharedMesh.vertices;
-        // Local grid step 1 is 0.3 in the world; the trail runs from x 0 to -3.
+        // Local grid step 1 is 0.3 in the world: the blobs ran a unit, from x 1 along +-x and +-z.
         float Sink(float x, float z) => 0f - v.Single(p => Mathf.Abs(p.x - x) < 1e-3f && Mathf.Abs(p.z - z) < 1e-3f).y;
-        Assert.All(new[] { 0f, -1f, -2f, -3f }, x => Assert.InRange(Sink(x, 0f), 0.09f, 0.1f));
-        // Beside the line the dent fades out as the blob shrinks; nothing a blob width ahead.
-        Assert.True(Sink(0f, 1f) > Sink(-1f, 1f) && Sink(-1f, 1f) > 0f);
-        Assert.Equal(Sink(0f, 1f), Sink(0f, -1f), 4);
-        Assert.Equal(0f, Sink(-2f, 1f));
-        Assert.Equal(0f, Sink(2f, 0f));
+        Assert.All(new[] { Sink(2f, 0f), Sink(4f, 0f), Sink(-2f, 0f), Sink(1f, 3f), Sink(1f, -3f) }, s => Assert.InRange(s, 0.09f, 0.1f));
+        // Beside a line the dent fades out as the blob shrinks; nothing past the blob's end.
+        Assert.True(Sink(2f, 1f) > Sink(3f, 1f) && Sink(3f, 1f) > Sink(4f, 1f));
+        Assert.Equal(0f, Sink(5f, 0f));
     }
 
     [Fact]
@@ -217,10 +217,12 @@ public class MeshTrackerTests : EngineTest
         Transform[] holes = ship.GetComponentsInChildren<MeshTracker_Track>().Select(t => t.transform).ToArray();
         Assert.NotEmpty(holes);
         Assert.NotSame(prefab.GetComponent<MeshFilter>().sharedMesh, mesh);
+        Engine.Run(0.5f, 1f / 60);
+        Assert.Empty(ship.GetComponentsInChildren<MeshTracker_Track>());
         Vector3[] dented = mesh.vertices;
         int moved = Enumerable.Range(0, original.Length).Count(i => original[i] != dented[i]);
         Assert.True(moved > 0);
-        // Only vertices within a hole's size (0.03) of some hole moved.
+        // Only the surface under a hole moved, within the hole's size (0.03).
         for (int i = 0; i < original.Length; i++)
         {
             if (original[i] != dented[i])
@@ -228,8 +230,6 @@ public class MeshTrackerTests : EngineTest
                 Assert.Contains(holes, h => Vector3.Distance(ship.TransformPoint(original[i]), h.position) < 0.03f);
             }
         }
-        Engine.Run(0.5f, 1f / 60);
-        Assert.Empty(ship.GetComponentsInChildren<MeshTracker_Track>());
         // Holes moved to fresh spots of the surface press nothing any more.
         foreach (Transform h in holes)
         {

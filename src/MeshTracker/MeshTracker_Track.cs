@@ -21,12 +21,12 @@ namespace MeshTracker
         public float mmt_RaycastDistance = 1f;
         [Space]
         public Vector3 mmt_HitLocationHistory;
-        // The cast starts this far behind the track, so a track resting on a surface still hits it.
-        private const float priv_RaycastBackOffset = 0.1f;
+        // The cast starts this far above the track, so a track resting on a surface still hits it.
+        private const float priv_RaycastBackOffset = 0.01f;
 
         private void Update()
         {
-            Vector3 dir = transform.forward;
+            Vector3 dir = Vector3.down;
             Vector3 origin = transform.position - dir * priv_RaycastBackOffset;
             float distance = mmt_RaycastDistance + priv_RaycastBackOffset;
             RaycastHit hit;
