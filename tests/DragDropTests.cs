@@ -237,6 +237,22 @@ public class DragDropTests : EngineTest
     }
 
     [Fact]
+    public void DragDrop3D_FollowsCursorAtDepthWithOffset()
+    {
+        Cam(new Vector3(0f, 1f, -10f), Quaternion.identity);
+        Kit(d =>
+        {
+            d.HitSurface = false;
+            d.AutoGenerateZDepth = false;
+            d.ZDepth = 6f;
+            d.DragObjectOffset = Vector3.forward;
+        });
+        GameObject box = Box("Crate", new Vector3(0f, 0.5f, 0f));
+        Hold(new Vector3(0f, 0.5f, 0f), new Vector3(2f, 2f, -4f));
+        Near(new Vector3(2f, 2f, -3f), box.transform.position);
+    }
+
+    [Fact]
     public void Physical_SpringJointPullsBodyToCursor()
     {
         Cam(new Vector3(0f, 1f, -10f), Quaternion.identity);
@@ -327,6 +343,7 @@ public class DragDropTests : EngineTest
     {
         Transform canvas = Canvas();
         RectTransform a = Ui("A", canvas, new Vector3(100f, 100f, 0f));
+        Ui("Label", a, a.position);
         Ui("B", canvas, new Vector3(200f, 200f, 0f));
         Kit(d =>
         {

@@ -357,6 +357,15 @@ public class KitTests : EngineTest
         editor.ConvertToStatic();
         Assert.True(root == null);
         Assert.Empty(editor.internalme_pointsgm);
+
+        GameObject ball = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+        EssKIT_MeshEditor sphere = ball.AddComponent<EssKIT_MeshEditor>();
+        sphere.ConvertMeshToEditable();
+        foreach (Transform p in sphere.pointsRootinternal.transform)
+        {
+            Assert.True(p.gameObject.activeSelf);
+            Assert.Equal(VerticesAt(sphere, p.position), p.GetComponentsInChildren<Transform>(true).Length);
+        }
     }
 
     [Fact]

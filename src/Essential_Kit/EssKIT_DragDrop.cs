@@ -460,7 +460,7 @@ namespace Essential_Kit
 
             if (DontCopyPosition)
                 foreach (EventTrigger et in (EventTrigger[])FindObjectsOfType(typeof(EventTrigger)))
-                    if (et.gameObject != DragSource.gameObject)
+                    if (System.Array.IndexOf(DragSource.GetComponentsInChildren<EventTrigger>(), et) < 0)
                         if (et.transform.position == lastHitPosition)
                         {
                             DragSource.position = StartedUIPos;
@@ -623,7 +623,7 @@ namespace Essential_Kit
             if (OriginIsCursor)
             {
                 loc.z = lastDepth;
-                loc = Camera.main.ScreenToWorldPoint(loc);
+                loc = Camera.main.ScreenToWorldPoint(loc) + DragObjectOffset;
             }
 
             Vector3 v3 = loc;

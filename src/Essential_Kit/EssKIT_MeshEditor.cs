@@ -88,17 +88,15 @@ namespace Essential_Kit
 			foreach (Transform p in internalme_pointsgm)
 			{
 				// Vertices at the same position, such as copies along seams, become hidden,
-				// disabled children of the first match, so dragging one handle moves them all;
-				// break stops at that first match.
+				// disabled children of the first shown one, so dragging one handle moves them all.
 				foreach (Transform p2 in internalme_pointsgm)
 				{
-					if (p != p2)
+					if (p != p2 && p.gameObject.activeSelf)
 						if (p.position == p2.position)
 						{
 							p2.parent = p;
 							p2.gameObject.hideFlags = HideFlags.HideInHierarchy;
 							p2.gameObject.SetActive(false);
-							break;
 						}
 				}
 			}
