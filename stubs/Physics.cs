@@ -201,10 +201,39 @@ namespace UnityEngine
         internal float radius { get; set; } = 0.5f;
         internal float height { get; set; } = 2f;
 
-        // Plain: the controller moves by the whole offset, without collision response.
+        // As in Unity, the capsule (its two end spheres) sweeps along the motion, stops where it touches
+        // another solid collider and slides the rest along that surface. Each sweep starts a skin behind,
+        // so a controller resting on a surface still meets it; one already overlapped is passed through.
         public void Move(Vector3 motion)
         {
-            transform.position = transform.position + motion;
+            const float skin = 1e-3f;
+            for (int i = 0; i < 3 && motion.sqrMagnitude > 1e-12f; i++)
+            {
+                Shape own = GetShape();
+                float dist = motion.magnitude, t = dist + skin;
+                Vector3 d = motion / dist, n = Vector3.zero;
+                foreach (Collider c in Physics.Colliders())
+                {
+                    if (c == this || c.isTrigger)
+                    {
+                        continue;
+                    }
+                    foreach (Vector3 end in new[] { own.p0, own.p1 })
+                    {
+                        float ct;
+                        Vector3 cn;
+                        if (Geometry.Cast(c.GetShape(), end - d * skin, d, own.radius, out ct, out cn) && ct < t)
+                        {
+                            t = ct;
+                            n = cn;
+                        }
+                    }
+                }
+                float go = Math.Max(0f, t - skin);
+                transform.position = transform.position + d * go;
+                Vector3 rest = d * (dist - go);
+                motion = rest - n * Vector3.Dot(rest, n);
+            }
         }
 
         internal override Shape GetShape() => CapsuleShape(center, Math.Abs(radius), Math.Abs(height), 1);
@@ -444,7 +473,7 @@ namespace UnityEngine
         }
 
         // Every enabled collider on an object active in the hierarchy.
-        private static List<Collider> Colliders()
+        internal static List<Collider> Colliders()
         {
             List<Collider> found = new List<Collider>();
             foreach (GameObject go in Engine.objects.ToArray())

@@ -139,13 +139,14 @@ public class MovementTests : EngineTest
             m.LockDimension = axis;
         });
         EssKIT_Movement world = Cc(EssKIT_Movement._MoveToDirection.World), self = Cc(EssKIT_Movement._MoveToDirection.Self);
-        EssKIT_Movement obj = Cc(EssKIT_Movement._MoveToDirection.Object), still = Cc(EssKIT_Movement._MoveToDirection.World, false);
+        EssKIT_Movement obj = Cc(EssKIT_Movement._MoveToDirection.Object), air = Cc(EssKIT_Movement._MoveToDirection.World, false);
         EssKIT_Movement lockX = Flat(EssKIT_Movement._LockDimension.X), lockZ = Flat(EssKIT_Movement._LockDimension.Z);
         Hold(1f, KeyCode.W, KeyCode.D);
         Near(new Vector3(5f, 0f, 5f), world.transform.position);
         Near(new Vector3(5f, 0f, -5f), self.transform.position);
         Near(new Vector3(-5f, 0f, -5f), obj.transform.position);
-        Near(Vector3.zero, still.transform.position);
+        // Without FreeMovement it walks at its speed and, with no floor below, falls ever faster (gravity 20).
+        Near(new Vector3(5f, -10.2f, 5f), air.transform.position);
         Near(new Vector3(0f, 0f, 5f), lockX.transform.position);
         Near(new Vector3(5f, 0f, 0f), lockZ.transform.position);
     }
@@ -223,23 +224,25 @@ public class MovementTests : EngineTest
     [Fact]
     public void Movement_RotationByKeys()
     {
-        EssKIT_Movement yaw = Turner(Dir.LeftRight, false), pitch = Turner(Dir.UpDown, false), flip = Turner(Dir.LeftRight, true);
+        EssKIT_Movement yaw = Turner(Dir.LeftRight, false), pitch = Turner(Dir.UpDown, false), flip = Turner(Dir.LeftRight, true), tilt = Turner(Dir.UpDown, true);
         Hold(0.5f, KeyCode.D);
         Turned(new Vector3(0f, 45f, 0f), yaw.transform);
         Turned(new Vector3(45f, 0f, 0f), pitch.transform);
         Turned(Vector3.zero, flip.transform);
         Assert.Equal(-1f, flip.transform.localScale.x);
+        Assert.Equal(-1f, tilt.transform.localScale.y);
         Hold(0.5f, KeyCode.A);
         Turned(Vector3.zero, yaw.transform);
         Turned(Vector3.zero, pitch.transform);
         Assert.Equal(1f, flip.transform.localScale.x);
+        Assert.Equal(1f, tilt.transform.localScale.y);
     }
 
     [Fact]
     public void Movement_KeysFromOptionsRegistry()
     {
         // Saved as EssKIT_Options writes it ("Name=Key," per binding), Right and Left rebound to the arrows.
-        PlayerPrefs.SetString("GAME.KeyboardSettings", "Forward=w,Right=right,Back=s,Left=left,Jump=space,");
+        PlayerPrefs.SetString("GAME.KeyboardSettings", "Forward=w,Right=right,Back=s,Left=left,Jump=space,MouseHold=mouse 1,");
         EssKIT_Movement walker = Mover(MT.DefaultTransform, (go, m) => m.InputKeyboard.LoadInputFromOptionsRegistry = true);
         EssKIT_Movement yaw = Turner(Dir.LeftRight, false, true), pitch = Turner(Dir.UpDown, false, true);
         Hold(0.5f, KeyCode.RightArrow);
@@ -253,6 +256,47 @@ public class MovementTests : EngineTest
         Hold(0.5f, KeyCode.D);
         Near(Vector3.zero, walker.transform.position);
         Turned(Vector3.zero, yaw.transform);
+        // The rotate key too: the right mouse button turns it away from the target only while held.
+        Transform target = new GameObject("Target").transform;
+        target.position = new Vector3(10f, 0f, 0f);
+        EssKIT_Movement aim = Mover(MT.None, (go, m) =>
+        {
+            m.RotationManager.RotationType = RT.TargetObject;
+            m.RotationManager.Target = target;
+            m.RotationManager.RotateAfterKeyClick = m.RotationManager.KeyFromOptionsRegistry = true;
+            m.RotationManager.RotationSpeed = 100f;
+        });
+        Hold(0.1f, KeyCode.Mouse1);
+        Near(Vector3.left, aim.transform.forward);
+        target.position = new Vector3(0f, 0f, 10f);
+        Engine.Run(0.1f, 0.02f);
+        Near(Vector3.left, aim.transform.forward);
+    }
+
+    [Fact]
+    public void Movement_GroundedControllerJumpsAndLands()
+    {
+        GameObject floor = new GameObject("Floor");
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 20f);
+        int jumps = 0, falls = 0;
+        EssKIT_Movement m = Mover(MT.CharacterController, (go, mv) =>
+        {
+            go.AddComponent<CharacterController>();
+            go.transform.position = Vector3.up;
+            mv.EventsSystems.Event_OnJump.AddListener(() => jumps++);
+            mv.EventsSystems.Event_OnStartFalling.AddListener(() => falls++);
+        });
+        Engine.Run(0.2f, 0.02f);
+        Near(Vector3.up, m.transform.position);
+        // Jump force 8 against gravity 20: the top, 1.6 up, comes after 0.4 s.
+        Hold(0.02f, KeyCode.Space);
+        Engine.Run(0.3f, 0.02f);
+        Assert.True(m.transform.position.y > 2.4f);
+        Assert.Equal((1, 0), (jumps, falls));
+        Engine.Run(1f, 0.02f);
+        Assert.Equal((1, 1), (jumps, falls));
+        Near(Vector3.up, m.transform.position);
     }
 
     [Fact]

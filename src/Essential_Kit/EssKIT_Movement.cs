@@ -32,6 +32,7 @@ namespace Essential_Kit
         //Move Direction
         Vector3 MoveDirection;
         public bool Moving;
+        bool Falling;
         //Prev and current indexes
         int previousEvent = 10;
         int currentEvent = 5;
@@ -258,6 +259,18 @@ namespace Essential_Kit
 						}
 					}
 				}
+				else if (RotationManager.RotationType == _RotationManager._RotationType.TargetObject && RotationManager.KeyFromOptionsRegistry)
+				{
+					string sToCombine6 = RotationManager.KeyToRotateFromOptionsRegistry.Substring(0, RotationManager.KeyToRotateFromOptionsRegistry.IndexOf('='));
+					string key6 = RotationManager.KeyToRotateFromOptionsRegistry.Substring(sToCombine6.Length + 1, RotationManager.KeyToRotateFromOptionsRegistry.Length - sToCombine6.Length - 1);
+					if (PlayerPrefs.GetString(sToCombine6) != "")
+					{
+						if (EssKIT_Options.Action__OPTIONS_GetKey(key6, PlayerPrefs.GetString(sToCombine6).Split(',')) != "")
+						{
+							RotationManager.KeyToRotateFromOptionsRegistry = EssKIT_Options.Action__OPTIONS_GetKey(key6, PlayerPrefs.GetString(sToCombine6).Split(','));
+						}
+					}
+				}
 			}
 			catch
             {
@@ -280,31 +293,52 @@ namespace Essential_Kit
                 // Awake disables the component when the controller is missing, but this guards
                 // against a controller removed later.
                 if (!Character_Controller.CHAR_Controller) { return; }
-                if (FreeMovement)
+                // Without FreeMovement, MoveDirection.y keeps the vertical speed from the last frame and the
+                // input moves the controller only sideways.
+                float VerticalSpeed = MoveDirection.y;
+                MoveDirection = CreateMovementDirection();
+                bool Jump = MoveDirection.y > 0;
+                if (!FreeMovement) MoveDirection.y = 0;
+                //Move to specific direction
+                if (MoveToDirection == _MoveToDirection.Self)
                 {
-                    MoveDirection = CreateMovementDirection();
-                    //Move to specific direction
-                    if (MoveToDirection == _MoveToDirection.Self)
-                    {
-                        MoveDirection = SourceTarget.transform.TransformDirection(MoveDirection);
-                    }
-                    else if (MoveToDirection == _MoveToDirection.Object)
-                    {
-                        // The Object mode requires MoveToDirectionObject to be assigned.
-                        MoveDirection = MoveToDirectionObject.TransformDirection(MoveDirection);
-                    }
-
-                    MoveDirection *= Character_Controller.CHAR_Speed;
-                    if (Dimension2D)
-                    {
-                        // Zeroing one horizontal axis keeps 2D motion in a single plane: X locks
-                        // sideways motion, otherwise Z is locked.
-                        if (LockDimension == _LockDimension.X) MoveDirection.x = 0; else MoveDirection.z = 0;
-                    }
+                    MoveDirection = SourceTarget.transform.TransformDirection(MoveDirection);
                 }
-                // Move is still called when FreeMovement is off, using whatever MoveDirection
-                // holds.
+                else if (MoveToDirection == _MoveToDirection.Object)
+                {
+                    // The Object mode requires MoveToDirectionObject to be assigned.
+                    MoveDirection = MoveToDirectionObject.TransformDirection(MoveDirection);
+                }
+
+                MoveDirection *= Character_Controller.CHAR_Speed;
+                if (Dimension2D)
+                {
+                    // Zeroing one horizontal axis keeps 2D motion in a single plane: X locks
+                    // sideways motion, otherwise Z is locked.
+                    if (LockDimension == _LockDimension.X) MoveDirection.x = 0; else MoveDirection.z = 0;
+                }
+                if (!FreeMovement)
+                {
+                    bool Grounded = IsGrounded();
+                    // Still rising from a jump counts as in the air, so holding the key does not jump again.
+                    if (Grounded && VerticalSpeed <= 0 && Jump && Character_Controller.CHAR_EnableJump)
+                    {
+                        VerticalSpeed = Character_Controller.CHAR_JumpForce;
+                        RefreshEvent(2); //Jumping
+                    }
+                    else
+                    {
+                        VerticalSpeed -= Character_Controller.CHAR_Gravity * Time.deltaTime;
+                    }
+                    if (!Grounded && VerticalSpeed < 0 && !Falling) RefreshEvent(3); //Start falling
+                    Falling = !Grounded && VerticalSpeed < 0;
+                    MoveDirection.y = VerticalSpeed;
+                }
+                float Height = SourceTarget.transform.position.y;
                 Character_Controller.CHAR_Controller.Move(MoveDirection * Time.deltaTime);
+                // A floor that stops the fall ends the downward speed there.
+                float Fell = SourceTarget.transform.position.y - Height;
+                if (!FreeMovement && MoveDirection.y < 0 && Fell > MoveDirection.y * Time.deltaTime) MoveDirection.y = Fell < 0 ? Fell / Time.deltaTime : 0;
 			}
 			//2) Default Transform
 			else if(MovementType == _MovementType.DefaultTransform)
@@ -519,7 +553,7 @@ namespace Essential_Kit
 						if (Input.GetKey(RotationManager.RightKey))
 						{
 							RotationValues.x = 1;
-							if (RotationManager.RotateImmediately && RotationValues.x != 0 && ObjToSet.transform.localScale.y < 0)
+							if (RotationManager.RotateImmediately && RotationValues.x != 0 && ObjToSet.transform.localScale.y > 0)
 							{
 								ObjToSet.transform.localScale = new Vector3(ObjToSet.transform.localScale.x,
 									ObjToSet.transform.localScale.y * -1, ObjToSet.transform.localScale.z);
@@ -530,7 +564,7 @@ namespace Essential_Kit
 						if (Input.GetKey(RotationManager.LeftKey))
 						{
 							RotationValues.x = -1;
-							if (RotationManager.RotateImmediately && RotationValues.x != 0 && ObjToSet.transform.localScale.y > 0)
+							if (RotationManager.RotateImmediately && RotationValues.x != 0 && ObjToSet.transform.localScale.y < 0)
 							{
 								ObjToSet.transform.localScale = new Vector3(ObjToSet.transform.localScale.x,
 									ObjToSet.transform.localScale.y * -1, ObjToSet.transform.localScale.z);
