@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Essential_Kit;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -198,6 +199,22 @@ public class EventTriggerTests : EngineTest
         iv.RenderEventTrigger();
         iv.RenderEventTrigger();
         Assert.Equal(3, Spawned());
+
+        // Copying the sender, by count or by interval: each copy takes its name and is pushed
+        // along the fixed vector (gravity is off on the copies).
+        Action<Sector> own = x =>
+        {
+            x.etEvent_catInstantiate_TriggeredObject = x.etEvent_catInstantiate_AdditionalForce = true;
+            x.etEvent_catInstantiate_ForceDirectionMode = false;
+            x.etEvent_catInstantiate_ForceValue = 50f;
+            x.etEvent_catInstantiate_countOfInstantiations = 2;
+            x.etEvent_catInstantiate_LocationToInstantiate = spot;
+            x.etEvent_catInstantiate_interval = 1f;
+        };
+        own(Trig(Zone(new Vector3(0f, 0f, 20f), true), Ev.Trigger, Cat.Instantiate).etEventSector);
+        Fire(Cat.Instantiate, own, Body("Ball", new Vector3(0f, 0f, 20f), "Player"), false);
+        Engine.Run(1.1f, 0.02f);
+        Assert.Equal(4, Array.FindAll(Object.FindObjectsOfType(typeof(Rigidbody)), r => r.name == "Ball" && ((Rigidbody)r).velocity.y > 0f).Length);
     }
 
     private static void Custom(EtStats target, Cu mode, string field, string value, GameObject sender = null)
@@ -412,7 +429,7 @@ public class EventTriggerTests : EngineTest
         Transform target = new GameObject("Target").transform;
         target.position = new Vector3(2f, 0f, 0f);
         target.localScale = Vector3.one * 3f;
-        Fire(Cat.Transform, x =>
+        EssKIT_EventTrigger t = Fire(Cat.Transform, x =>
         {
             x.etEvent_catTransform_TargetTransform = target;
             x.etEvent_catTransform_SetLocationByOffsetMovemet = true;
@@ -423,6 +440,13 @@ public class EventTriggerTests : EngineTest
         Assert.Equal(new Vector3(2f, 1f, 0f), target.position);
         Assert.Equal(90f, target.eulerAngles.y, 2);
         Assert.Equal(Vector3.one * 3f, target.localScale);
+        // The offset stays an offset, eased or not.
+        t.RenderEventTrigger();
+        Assert.Equal(new Vector3(2f, 2f, 0f), target.position);
+        t.etEventSector.etEvent_catTransform_EnableLinearInterpolation = true;
+        t.RenderEventTrigger();
+        Engine.Run(0.5f, 0.05f);
+        Assert.Equal(new Vector3(2f, 3f, 0f), target.position);
 
         Transform goal = new GameObject("Goal").transform;
         goal.position = new Vector3(0f, 0f, 4f);
@@ -452,6 +476,9 @@ public class EventTriggerTests : EngineTest
         mr.sharedMaterial = new Material(Shader.Find("Standard"));
         Fire(Cat.Image, x => { x.etEvent_catIMAGE_Type = Sector.etEvent_catIMAGE_TypeInternal.Texture; x.etIMAGE_SourceTexture = tex; x.etIMAGE_Texture = mr; });
         Assert.Same(tex, mr.sharedMaterial.mainTexture);
+        Image ui = new GameObject("Ui").AddComponent<Image>();
+        Fire(Cat.Image, x => { x.etIMAGE_SourceTexture = tex; x.etIMAGE_UIImage = ui; });
+        Assert.NotNull(typeof(Image).GetField("m_Sprite", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui));
 
         GameObject a = new GameObject("A"), b = new GameObject("B"), sender = new GameObject("Sender");
         Fire(Cat.Destroy, x => { x.etEvent_catDestroy_DestroyTargetObjects = new[] { a }; x.etEvent_catDestory_Interval = 1f; });
@@ -475,7 +502,7 @@ public class EventTriggerTests : EngineTest
         item.position = new Vector3(1f, 1f, 1f);
         Fire(Cat.SetParent, x =>
         {
-            x.etEvent_catSetParent__TriggeredObject = x.etEvent_catSetParent_ResetLocalPosition = true;
+            x.etEvent_catSetParent_ResetLocalPosition = true;
             x.etEvent_catSetParent_TargetTransform = item;
             x.etEvent_catSetParent_TargetTransformForParenting = box;
         });
@@ -492,12 +519,12 @@ public class EventTriggerTests : EngineTest
         Fire(Cat.Rigidbody, x =>
         {
             Sector.RigidbodyInternal r = x.RigidbodyForEvent;
-            r.TriggeredObject = r.LockXPosition = true;
+            r.TriggeredObject = r.LockXPosition = r.LockYRotation = true;
             r.AddForceToDirection = Vector3.up;
             r.Force = 10f;
         }, rb.gameObject);
         Assert.False(rb.useGravity);
-        Assert.Equal(RigidbodyConstraints.FreezePositionX, rb.constraints);
+        Assert.Equal(RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezeRotationY, rb.constraints);
         Engine.Frame(0.02f);
         Assert.Equal(0.2f, rb.velocity.y, 3);
     }

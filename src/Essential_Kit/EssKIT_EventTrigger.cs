@@ -591,6 +591,14 @@ namespace Essential_Kit
                         {
                             switch (etEventSector.etEvent_catIMAGE_Type) //Select specific type
                             {
+                                //UI IMAGE TYPE
+                                case etEventSectorInternal.etEvent_catIMAGE_TypeInternal.UIImage:
+                                    {
+                                        if (etEventSector.etIMAGE_UIImage)
+                                            etEventSector.etIMAGE_UIImage.sprite = Sprite.Create(etEventSector.etIMAGE_SourceTexture, new Rect(Vector2.zero, new Vector2(etEventSector.etIMAGE_SourceTexture.width, etEventSector.etIMAGE_SourceTexture.height)), Vector2.zero);
+                                        break;
+                                    }
+
                                 //SPRITE TYPE
                                 case etEventSectorInternal.etEvent_catIMAGE_TypeInternal.Sprite:
                                     {
@@ -698,7 +706,7 @@ namespace Essential_Kit
                                     }
 
                                     //Save the parent's name
-                                    _Object.name = etEventSector.etEvent_catInstantiate_SourceToInstantiate.name;
+                                    _Object.name = etEventSector.etEvent_catInstantiate_TriggeredObject ? sender.name : etEventSector.etEvent_catInstantiate_SourceToInstantiate.name;
 
                                     //Integrated Destroy Management
                                     if (etEventSector.etEvent_catInstantiate_DestroyInInterval)
@@ -712,10 +720,7 @@ namespace Essential_Kit
                                         if (!_Object.GetComponent<Rigidbody>())
                                             _Object.AddComponent<Rigidbody>();
 
-                                        // In this loop the force always follows the forward
-                                        // direction of the ForceDirection transform;
-                                        // ForceDirectionMode has no effect here.
-                                        _Object.GetComponent<Rigidbody>().AddForce(etEventSector.etEvent_catInstantiate_ForceDirection.transform.forward * etEventSector.etEvent_catInstantiate_ForceValue);
+                                        _Object.GetComponent<Rigidbody>().AddForce((etEventSector.etEvent_catInstantiate_ForceDirectionMode ? etEventSector.etEvent_catInstantiate_ForceDirection.transform.forward : etEventSector.etEvent_catInstantiate_ForceDirectionVec) * etEventSector.etEvent_catInstantiate_ForceValue);
                                     }
                                 }
                             }
@@ -789,7 +794,7 @@ namespace Essential_Kit
                                 }
 
                                 //Save the parent's name
-                                _Object.name = etEventSector.etEvent_catInstantiate_SourceToInstantiate.name;
+                                _Object.name = etEventSector.etEvent_catInstantiate_TriggeredObject ? sender.name : etEventSector.etEvent_catInstantiate_SourceToInstantiate.name;
 
                                 //Integrated Destroy Management
                                 if (etEventSector.etEvent_catInstantiate_DestroyInInterval)
@@ -964,6 +969,7 @@ namespace Essential_Kit
                 // TRANSFORM EVENT
                 case etEventSectorInternal.etEventActionCategoryInternal.Transform:
                     {
+                        Vector3 _CachedPos = Vector3.zero;
                         //IsCustomTransform set as a Transform Target
                         if (etEventSector.etEvent_catTransform_UseObjectAsTransform)
                         {
@@ -999,12 +1005,7 @@ namespace Essential_Kit
                                             _cameraCache = sender.transform;
                                         }
                                     }
-                                    Vector3 _CachedPos = _cameraCache.position;
-                                    Vector3 _CachedTransform = etEventSector.etEvent_catTransform_MoveToLocation;
-                                    // For a position of (2,0,0) and an offset of (0,1,0), the
-                                    // stored target becomes (2,1,0); a second call adds the new
-                                    // offset onto that.
-                                    etEventSector.etEvent_catTransform_MoveToLocation = _CachedPos + _CachedTransform;
+                                    _CachedPos = _cameraCache.position;
                                 }
                             }
                         }
@@ -1017,7 +1018,7 @@ namespace Essential_Kit
                         {
                             // In interpolated mode the coroutine applies the values over time, and
                             // the instant assignment below is skipped.
-                            StartCoroutine(TransformManager_Interpolation(sender));
+                            StartCoroutine(TransformManager_Interpolation(sender, _CachedPos));
                             break;
                         }
 
@@ -1027,7 +1028,7 @@ namespace Essential_Kit
                             if (etEventSector.etEvent_catTransform_TargetTransform)
                             {
                                 if (etEventSector.etEvent_catTransform_KeepLocation == false)
-                                    etEventSector.etEvent_catTransform_TargetTransform.position = etEventSector.etEvent_catTransform_MoveToLocation;
+                                    etEventSector.etEvent_catTransform_TargetTransform.position = _CachedPos + etEventSector.etEvent_catTransform_MoveToLocation;
                                 if (etEventSector.etEvent_catTransform_KeepRotation == false)
                                     etEventSector.etEvent_catTransform_TargetTransform.rotation = Quaternion.Euler(etEventSector.etEvent_catTransform_RotateToRotation);
                                 if (etEventSector.etEvent_catTransform_KeepScale == false)
@@ -1039,7 +1040,7 @@ namespace Essential_Kit
                             if (sender)
                             {
                                 if (etEventSector.etEvent_catTransform_KeepLocation == false)
-                                    sender.transform.position = etEventSector.etEvent_catTransform_MoveToLocation;
+                                    sender.transform.position = _CachedPos + etEventSector.etEvent_catTransform_MoveToLocation;
                                 if (etEventSector.etEvent_catTransform_KeepRotation == false)
                                     sender.transform.rotation = Quaternion.Euler(etEventSector.etEvent_catTransform_RotateToRotation);
                                 if (etEventSector.etEvent_catTransform_KeepScale == false)
@@ -1054,7 +1055,7 @@ namespace Essential_Kit
                     {
                         // The flag chooses between the fixed TargetTransform and the sender as the
                         // object to reparent.
-                        if (etEventSector.etEvent_catSetParent__TriggeredObject)
+                        if (!etEventSector.etEvent_catSetParent__TriggeredObject)
                         {
                             if (etEventSector.etEvent_catSetParent_TargetTransform)
                             {
@@ -1173,13 +1174,13 @@ namespace Essential_Kit
 
 
                         //Constraints Management
-                        if (etEventSector.RigidbodyForEvent.LockXPosition) etEventSector.RigidbodyForEvent.Target.constraints = RigidbodyConstraints.FreezePositionX;
-                        if (etEventSector.RigidbodyForEvent.LockYPosition) etEventSector.RigidbodyForEvent.Target.constraints = RigidbodyConstraints.FreezePositionY;
-                        if (etEventSector.RigidbodyForEvent.LockZPosition) etEventSector.RigidbodyForEvent.Target.constraints = RigidbodyConstraints.FreezePositionZ;
+                        if (etEventSector.RigidbodyForEvent.LockXPosition) etEventSector.RigidbodyForEvent.Target.constraints |= RigidbodyConstraints.FreezePositionX;
+                        if (etEventSector.RigidbodyForEvent.LockYPosition) etEventSector.RigidbodyForEvent.Target.constraints |= RigidbodyConstraints.FreezePositionY;
+                        if (etEventSector.RigidbodyForEvent.LockZPosition) etEventSector.RigidbodyForEvent.Target.constraints |= RigidbodyConstraints.FreezePositionZ;
 
-                        if (etEventSector.RigidbodyForEvent.LockXRotation) etEventSector.RigidbodyForEvent.Target.constraints = RigidbodyConstraints.FreezeRotationX;
-                        if (etEventSector.RigidbodyForEvent.LockYRotation) etEventSector.RigidbodyForEvent.Target.constraints = RigidbodyConstraints.FreezeRotationY;
-                        if (etEventSector.RigidbodyForEvent.LockZRotation) etEventSector.RigidbodyForEvent.Target.constraints = RigidbodyConstraints.FreezeRotationZ;
+                        if (etEventSector.RigidbodyForEvent.LockXRotation) etEventSector.RigidbodyForEvent.Target.constraints |= RigidbodyConstraints.FreezeRotationX;
+                        if (etEventSector.RigidbodyForEvent.LockYRotation) etEventSector.RigidbodyForEvent.Target.constraints |= RigidbodyConstraints.FreezeRotationY;
+                        if (etEventSector.RigidbodyForEvent.LockZRotation) etEventSector.RigidbodyForEvent.Target.constraints |= RigidbodyConstraints.FreezeRotationZ;
                         break;
                     }
 
@@ -1518,7 +1519,7 @@ namespace Essential_Kit
                 {
                     _Object = Instantiate(etEventSector.etEvent_catInstantiate_SourceToInstantiate, etEventSector.etEvent_catInstantiate_LocationToInstantiate.position, etEventSector.etEvent_catInstantiate_LocationToInstantiate.rotation);
                 }
-                _Object.name = etEventSector.etEvent_catInstantiate_SourceToInstantiate.name;
+                _Object.name = etEventSector.etEvent_catInstantiate_TriggeredObject && Sender ? Sender.name : etEventSector.etEvent_catInstantiate_SourceToInstantiate.name;
 
                 if (etEventSector.etEvent_catInstantiate_DestroyInInterval)
                     Destroy(_Object, etEventSector.etEvent_catInstantiate_DestroyInterval);
@@ -1529,7 +1530,7 @@ namespace Essential_Kit
                     if (!_Object.GetComponent<Rigidbody>())
                         _Object.AddComponent<Rigidbody>();
 
-                    _Object.GetComponent<Rigidbody>().AddForce(etEventSector.etEvent_catInstantiate_ForceDirection.transform.forward * etEventSector.etEvent_catInstantiate_ForceValue);
+                    _Object.GetComponent<Rigidbody>().AddForce((etEventSector.etEvent_catInstantiate_ForceDirectionMode ? etEventSector.etEvent_catInstantiate_ForceDirection.transform.forward : etEventSector.etEvent_catInstantiate_ForceDirectionVec) * etEventSector.etEvent_catInstantiate_ForceValue);
                 }
 
                 inst++;
@@ -1540,7 +1541,7 @@ namespace Essential_Kit
         }
 
         //Interpolated Transform Track Movement
-        private IEnumerator TransformManager_Interpolation(GameObject Sender = null)
+        private IEnumerator TransformManager_Interpolation(GameObject Sender = null, Vector3 Origin = default(Vector3))
         {
             //If sender is set as target, then use him
             if (etEventSector.etEvent_catTransform__TriggeredObject)
@@ -1563,12 +1564,12 @@ namespace Essential_Kit
             // The loop ends only when the magnitudes of position, Euler rotation and scale each
             // approximately match their targets, so two different vectors of equal length also
             // count as arrived.
-            while (!Mathf.Approximately(etEventSector.etEvent_catTransform_TargetTransform.position.magnitude, etEventSector.etEvent_catTransform_MoveToLocation.magnitude) ||
+            while (!Mathf.Approximately(etEventSector.etEvent_catTransform_TargetTransform.position.magnitude, (Origin + etEventSector.etEvent_catTransform_MoveToLocation).magnitude) ||
                 !Mathf.Approximately(etEventSector.etEvent_catTransform_TargetTransform.rotation.eulerAngles.magnitude, etEventSector.etEvent_catTransform_RotateToRotation.magnitude) ||
                 !Mathf.Approximately(etEventSector.etEvent_catTransform_TargetTransform.localScale.magnitude, etEventSector.etEvent_catTransform_Scale.magnitude))
             {
                 if (etEventSector.etEvent_catTransform_KeepLocation == false)
-                    etEventSector.etEvent_catTransform_TargetTransform.position = Vector3.Lerp(start_POS, etEventSector.etEvent_catTransform_MoveToLocation, timeElapsed / etEventSector.etEvent_catTransform_LerpSpeed);
+                    etEventSector.etEvent_catTransform_TargetTransform.position = Vector3.Lerp(start_POS, Origin + etEventSector.etEvent_catTransform_MoveToLocation, timeElapsed / etEventSector.etEvent_catTransform_LerpSpeed);
                 if (etEventSector.etEvent_catTransform_KeepRotation == false)
                     etEventSector.etEvent_catTransform_TargetTransform.rotation = Quaternion.Lerp(start_ROT, Quaternion.Euler(etEventSector.etEvent_catTransform_RotateToRotation), timeElapsed / etEventSector.etEvent_catTransform_LerpSpeed);
                 if (etEventSector.etEvent_catTransform_KeepScale == false)
