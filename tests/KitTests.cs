@@ -181,7 +181,7 @@ public class KitTests : EngineTest
         Axis("Mouse X", 1f, 10);
         Input.Release(KeyCode.Mouse1);
         Engine.Run(3f, Dt);
-        Turned(Quaternion.Euler(0f, -80f, 0f), kit.transform);
+        Turned(Quaternion.Euler(0f, 80f, 0f), kit.transform);
         Axis("Mouse ScrollWheel", 0.1f, 1);
         Engine.Run(2.5f, Dt);
         Assert.Equal(55f, Camera.main.fieldOfView, 3);
@@ -241,24 +241,29 @@ public class KitTests : EngineTest
     {
         Transform target = new GameObject("Target").transform;
         EssKIT_Camera kit = KitCam(c => Orbital(c, target));
+        // A rigidbody target moves the orbit in FixedUpdate alone: the input counts once.
+        EssKIT_Camera body = KitCam(c => { Orbital(c, target); c.TargetIsUsingRigidbody = true; });
         Engine.Frame(Dt);
         Near(new Vector3(0f, 0f, -5f), kit.transform.position);
         Axis("Mouse X", 1f, 1);
         Quaternion yaw = Quaternion.Euler(0f, 12f, 0f);
         Near(yaw * new Vector3(0f, 0f, -5f), kit.transform.position);
         Turned(yaw, kit.transform);
+        Turned(yaw, body.transform);
         Axis("Mouse ScrollWheel", 0.1f, 1);
         Near(yaw * new Vector3(0f, 0f, -4.5f), kit.transform.position);
+        Near(yaw * new Vector3(0f, 0f, -4.5f), body.transform.position);
 
         GameObject wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
-        wall.transform.position = yaw * new Vector3(0f, 0f, -2f);
+        wall.transform.position = yaw * new Vector3(0f, 0f, -1.5f);
         wall.transform.rotation = yaw;
         kit.IgnoreObstacles = true;
         Engine.Run(0.2f, Dt);
         Near(yaw * new Vector3(0f, 0f, -4.5f), kit.transform.position);
         kit.IgnoreObstacles = false;
         Engine.Run(0.2f, Dt);
-        Assert.InRange(kit.transform.position.magnitude, 0.49f, 1.5f);
+        Near(yaw * new Vector3(0f, 0f, -1f), kit.transform.position);
+        Near(yaw * new Vector3(0f, 0f, -1f), body.transform.position);
         Turned(yaw, kit.transform);
     }
 
@@ -356,6 +361,7 @@ public class KitTests : EngineTest
         GameObject root = editor.pointsRootinternal;
         editor.ConvertToStatic();
         Assert.True(root == null);
+        Assert.Equal(HideFlags.None, editor.gameObject.hideFlags);
         Assert.Empty(editor.internalme_pointsgm);
 
         GameObject ball = GameObject.CreatePrimitive(PrimitiveType.Sphere);

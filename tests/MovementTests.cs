@@ -88,6 +88,9 @@ public class MovementTests : EngineTest
         Near(new Vector3(40f, 0f, 0f), go.transform.position);
         Near(new Vector3(3f, 1f, 2.5f), go.transform.localScale);
         Turned(new Vector3(50f, 45f, 20f), go.transform);
+        go.transform.localRotation = Quaternion.Euler(5f, 45f, 0f);
+        Engine.Frame(0.02f);
+        Turned(new Vector3(5f, 45f, 0f), go.transform);
     }
 
     [Fact]

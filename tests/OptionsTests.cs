@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Essential_Kit;
 using UnityEngine;
@@ -93,9 +94,18 @@ public class OptionsTests : EngineTest
         Assert.False(o.Options.Keyboard.CurrentlyChangingKeyHolder.activeSelf);
         Assert.Equal("e", Label(o, "Jump"));
         Assert.Equal("e", o.Action__OPTIONS_GetKey("Jump"));
+        // Saved in a locale with a decimal comma.
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo was = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = comma;
+        o.Options.Sounds.OPT_MasterVolume.value = 0.5f;
+        o.Options.Sounds.OPT_MusicVolume.value = 0.25f;
         o.Action__OPTIONS_Save();
 
         EssKIT_Options fresh = Menu();
+        CultureInfo.CurrentCulture = was;
+        Assert.Equal((0.5f, 0.25f, 1f), (fresh.Options.Sounds.OPT_MasterVolume.value, fresh.Options.Sounds.OPT_MusicVolume.value, fresh.Options.Sounds.OPT_SoundVolume.value));
         Assert.Equal("e", fresh.Action__OPTIONS_GetKey("Jump"));
         Assert.Equal("e", Label(fresh, "Jump"));
         Assert.Equal("w", fresh.Action__OPTIONS_GetKey("Forward"));

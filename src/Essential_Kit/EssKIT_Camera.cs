@@ -119,6 +119,8 @@ namespace Essential_Kit
         /// Only the helper's rotation is reset; zoom and orbit angles keep their values.
         /// </summary>
         public void RESET() { if (RotationHelper) { RotationHelper.transform.localRotation = Quaternion.identity; } }
+        // The helper sits at the scene root, so it goes with the camera.
+        private void OnDestroy() { if (RotationHelper) Destroy(RotationHelper); }
         void Update()
         {
             // The helper is created lazily at the scene root. Its rotation and position are the
@@ -138,7 +140,7 @@ namespace Essential_Kit
 
                 // Rotates in world space, so yaw stays about the world up axis whatever the
                 // current pitch.
-                if (axes == RotationAxes.MouseXAndY) { RotationHelper.transform.Rotate(new Vector3(-Input.GetAxis("Mouse Y") * sensitivityY, -Input.GetAxis("Mouse X") * sensitivityX, 0f), Space.World); }
+                if (axes == RotationAxes.MouseXAndY) { RotationHelper.transform.Rotate(new Vector3(-Input.GetAxis("Mouse Y") * sensitivityY, Input.GetAxis("Mouse X") * sensitivityX, 0f), Space.World); }
             }
 
             if (CameraType == _CameraType.ThirdPerson)
@@ -153,7 +155,8 @@ namespace Essential_Kit
                 transform.localRotation = Quaternion.Lerp(transform.localRotation, RotationHelper.transform.localRotation, SmoothRotationSpeed * Time.deltaTime);
             }
 
-            if (CameraType == _CameraType.Orbital)
+            // A rigidbody target is orbited in FixedUpdate alone.
+            if (CameraType == _CameraType.Orbital && !TargetIsUsingRigidbody)
             {
                 if (!target) { Debug.Log("Essential Kit - Camera: no target source"); return; }
                 if (!RotationHelper) RotationHelper = new GameObject(this.name + "_RotHelper");
@@ -201,7 +204,7 @@ namespace Essential_Kit
                 if (!IgnoreObstacles)
                     if (Physics.Linecast(target.position, RotationHelper.transform.position, out hit))
                     {
-                        distance -= hit.distance;
+                        distance = hit.distance;
                     }
 
                 Vector3 negDistance = new Vector3(0.0f, 0.0f, -distance);
@@ -217,8 +220,9 @@ namespace Essential_Kit
 
         private void FixedUpdate()
         {
-            // With TargetIsUsingRigidbody set, this method and Update both move the camera. Update
-            // has no ThirdPerson follow, so following a target only happens here.
+            // With TargetIsUsingRigidbody set, this method and Update both turn a first- or
+            // third-person camera. Update has no ThirdPerson follow and skips the orbit, so
+            // following or orbiting a target only happens here.
             if (!TargetIsUsingRigidbody) return;
             if (CameraType == _CameraType.FirstPerson)
             {
@@ -302,7 +306,7 @@ namespace Essential_Kit
                 if (!IgnoreObstacles)
                     if (Physics.Linecast(target.position, RotationHelper.transform.position, out hit))
                     {
-                        distance -= hit.distance;
+                        distance = hit.distance;
                     }
 
                 Vector3 negDistance = new Vector3(0.0f, 0.0f, -distance);

@@ -93,9 +93,9 @@ namespace Essential_Kit
 				// range rather than on signed angles.
 				Vector3 newRot = transform.localEulerAngles;
 
-				newRot.x = Mathf.Clamp(newRot.x, 10, ROT_LIMITS_RotationLimits.x);
-				newRot.y = Mathf.Clamp(newRot.y, 10, ROT_LIMITS_RotationLimits.y);
-				newRot.z = Mathf.Clamp(newRot.z, 10, ROT_LIMITS_RotationLimits.z);
+				newRot.x = Mathf.Clamp(newRot.x, 0, ROT_LIMITS_RotationLimits.x);
+				newRot.y = Mathf.Clamp(newRot.y, 0, ROT_LIMITS_RotationLimits.y);
+				newRot.z = Mathf.Clamp(newRot.z, 0, ROT_LIMITS_RotationLimits.z);
 
 				transform.localRotation = Quaternion.Euler(newRot);
 			}

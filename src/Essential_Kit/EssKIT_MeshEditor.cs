@@ -22,6 +22,7 @@ namespace Essential_Kit
 
 		[HideInInspector]
 		public GameObject pointsRootinternal;
+		Material pointsMatinternal;
 
 		private void Awake()
 		{
@@ -60,6 +61,10 @@ namespace Essential_Kit
 			pointsRoot.transform.position = me_TargetMeshToEdit.transform.position;
 			pointsRootinternal = pointsRoot;
 
+			//Setting material to avoid built-in gizmos to be not visible; one for all points
+			pointsMatinternal = new Material(Shader.Find("Diffuse"));
+			pointsMatinternal.color = me_PointsColor;
+
 			//Generating Points
 			for (int i = 0; i < me_TargetMeshToEdit.sharedMesh.vertices.Length; i++)
 			{
@@ -70,10 +75,7 @@ namespace Essential_Kit
 				point.transform.position = transform.TransformPoint(me_TargetMeshToEdit.sharedMesh.vertices[i]);
 				point.name = me_PointsName;
 
-				//Setting material to avoid built-in gizmos to be not visible
-				Material newGizmoMat = new Material(Shader.Find("Diffuse"));
-				newGizmoMat.color = me_PointsColor;
-				point.GetComponent<Renderer>().sharedMaterial = newGizmoMat;
+				point.GetComponent<Renderer>().sharedMaterial = pointsMatinternal;
 
 				//Setting point to root object
 				point.transform.parent = pointsRoot.transform;
@@ -109,7 +111,10 @@ namespace Essential_Kit
 		public void ConvertToStatic()
 		{
 			converted = false;
+			if (me_TargetMeshToEdit)
+				me_TargetMeshToEdit.gameObject.hideFlags = HideFlags.None;
 			DestroyImmediate(pointsRootinternal);
+			DestroyImmediate(pointsMatinternal);
 			internalme_points.Clear();
 			internalme_pointsgm.Clear();
 		}

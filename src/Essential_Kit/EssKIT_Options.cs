@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -325,9 +326,9 @@ namespace Essential_Kit
                     return;
                 }
 
-                Options.Sounds.OPT_MasterVolume.value = float.Parse(PlayerPrefsSound[0]);
-                Options.Sounds.OPT_MusicVolume.value = float.Parse(PlayerPrefsSound[1]);
-                Options.Sounds.OPT_SoundVolume.value = float.Parse(PlayerPrefsSound[2]);
+                Options.Sounds.OPT_MasterVolume.value = float.Parse(PlayerPrefsSound[0], CultureInfo.InvariantCulture);
+                Options.Sounds.OPT_MusicVolume.value = float.Parse(PlayerPrefsSound[1], CultureInfo.InvariantCulture);
+                Options.Sounds.OPT_SoundVolume.value = float.Parse(PlayerPrefsSound[2], CultureInfo.InvariantCulture);
 
                 // Bindings are matched by position. The saved entry at index i updates Keys[i]
                 // only if its name equals Keys[i].Name. A reordered list therefore keeps its
@@ -367,11 +368,11 @@ namespace Essential_Kit
                                 + Options.Video.OPT_Vsync.isOn + ","
                                 + Options.Video.OPT_PixelLightCount.value;
 
-            // Volumes are written with default float formatting and read back with float.Parse, so
-            // both follow the same culture rules.
-            string SoundData = Options.Sounds.OPT_MasterVolume.value + ","
-                                + Options.Sounds.OPT_MusicVolume.value + ","
-                                + Options.Sounds.OPT_SoundVolume.value;
+            // Volumes are written and read back in the invariant culture, so a decimal comma
+            // never splits a value.
+            string SoundData = Options.Sounds.OPT_MasterVolume.value.ToString(CultureInfo.InvariantCulture) + ","
+                                + Options.Sounds.OPT_MusicVolume.value.ToString(CultureInfo.InvariantCulture) + ","
+                                + Options.Sounds.OPT_SoundVolume.value.ToString(CultureInfo.InvariantCulture);
 
             string KeyboardData = "";
 
