@@ -240,7 +240,7 @@ public class DragDropTests : EngineTest
     public void DragDrop3D_FollowsCursorAtDepthWithOffset()
     {
         Cam(new Vector3(0f, 1f, -10f), Quaternion.identity);
-        Kit(d =>
+        EssKIT_DragDrop dd = Kit(d =>
         {
             d.HitSurface = false;
             d.AutoGenerateZDepth = false;
@@ -250,6 +250,11 @@ public class DragDropTests : EngineTest
         GameObject box = Box("Crate", new Vector3(0f, 0.5f, 0f));
         Hold(new Vector3(0f, 0.5f, 0f), new Vector3(2f, 2f, -4f));
         Near(new Vector3(2f, 2f, -3f), box.transform.position);
+        // With surface hits on and no surface under the cursor, the same depth holds.
+        Drop();
+        dd.HitSurface = true;
+        Hold(new Vector3(2f, 2f, -3f), new Vector3(3f, 2f, -4f));
+        Near(new Vector3(3f, 2f, -3f), box.transform.position);
     }
 
     [Fact]

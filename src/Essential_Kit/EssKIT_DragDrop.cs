@@ -600,7 +600,7 @@ namespace Essential_Kit
             if (PhysicallyBasedDragDrop)
                 return;
 
-            if (HitSurface)
+            if (HitSurface && hitsurface)
                 lastDepth = Camera.main.WorldToScreenPoint(hit.point).z;
             else
             {
@@ -917,7 +917,7 @@ namespace Essential_Kit
                                 if (source.GetComponent<SpringJoint>())
                                 {
                                     joint = source.GetComponent<SpringJoint>();
-                                    source.GetComponent<EssKIT_DragDrop>().HitSurface = false;
+                                    HitSurface.boolValue = false;
                                 }
                             }
                         }
@@ -1065,9 +1065,10 @@ namespace Essential_Kit
                     EditorGUILayout.LabelField("Warning: Loading failed!", EditorStyles.boldLabel);
                 else
                 {
+                    string loadedKey = KeyRegistryToControl.stringValue;
                     if (useKeyRegistry)
-                        KeyRegistryToControl.stringValue = EssKIT_Options.Action__OPTIONS_GetKey(shortCut2, PlayerPrefs.GetString(shortCut1).Split(','));
-                    EditorGUILayout.LabelField(KeyRegistryToControl.stringValue, EditorStyles.boldLabel);
+                        loadedKey = EssKIT_Options.Action__OPTIONS_GetKey(shortCut2, PlayerPrefs.GetString(shortCut1).Split(','));
+                    EditorGUILayout.LabelField(loadedKey, EditorStyles.boldLabel);
                 }
                 GUILayout.EndHorizontal();
 

@@ -75,6 +75,7 @@ namespace Essential_Kit
 			public KeyCode KeyToRotate = KeyCode.Mouse0;
 			public bool KeyFromOptionsRegistry;
 			public string KeyToRotateFromOptionsRegistry = "GAME.KeyboardSettings=MouseHold";
+			public string KeyToRotateFromOptionsRegistryStore;
 			public float RotationSpeed = 8f;
 			public bool RotateImmediately = true;
 			public Transform RotateSpecificObject;
@@ -83,6 +84,8 @@ namespace Essential_Kit
 			public KeyCode LeftKey = KeyCode.A;
 			public string RightKeyCustom = "GAME.KeyboardSettings=Right";
 			public string LeftKeyCustom = "GAME.KeyboardSettings=Left";
+			public string RightKeyCustomStore;
+			public string LeftKeyCustomStore;
 		}
 		[System.Serializable]
 		public class _InputKeyboard
@@ -163,6 +166,9 @@ namespace Essential_Kit
 				}
 			}
 
+			RotationManager.RightKeyCustomStore = RotationManager.RightKeyCustom;
+			RotationManager.LeftKeyCustomStore = RotationManager.LeftKeyCustom;
+			RotationManager.KeyToRotateFromOptionsRegistryStore = RotationManager.KeyToRotateFromOptionsRegistry;
 			//Load inputs from registry
 			if (InputKeyboard.LoadInputFromOptionsRegistry)
 			{
@@ -236,11 +242,10 @@ namespace Essential_Kit
                 {
 					if (RotationManager.KeyFromOptionsRegistry)
 					{
-						// The rotation keys are parsed straight from the Custom fields, which the
-						// refresh then overwrites. A second refresh finds no '=' in them and ends
-						// in the catch.
-						string sToCombine4 = RotationManager.RightKeyCustom.Substring(0, RotationManager.RightKeyCustom.IndexOf('='));
-						string key4 = RotationManager.RightKeyCustom.Substring(sToCombine4.Length + 1, RotationManager.RightKeyCustom.Length - sToCombine4.Length - 1);
+						// As for movement, the paths are read from the Store copies, since the
+						// refresh overwrites the Custom fields with plain key names.
+						string sToCombine4 = RotationManager.RightKeyCustomStore.Substring(0, RotationManager.RightKeyCustomStore.IndexOf('='));
+						string key4 = RotationManager.RightKeyCustomStore.Substring(sToCombine4.Length + 1, RotationManager.RightKeyCustomStore.Length - sToCombine4.Length - 1);
 						if (PlayerPrefs.GetString(sToCombine4) != "")
 						{
 							if (EssKIT_Options.Action__OPTIONS_GetKey(key4, PlayerPrefs.GetString(sToCombine4).Split(',')) != "")
@@ -248,8 +253,8 @@ namespace Essential_Kit
 								RotationManager.RightKeyCustom = EssKIT_Options.Action__OPTIONS_GetKey(key4, PlayerPrefs.GetString(sToCombine4).Split(','));
 							}
 						}
-						string sToCombine5 = RotationManager.LeftKeyCustom.Substring(0, RotationManager.LeftKeyCustom.IndexOf('='));
-						string key5 = RotationManager.LeftKeyCustom.Substring(sToCombine5.Length + 1, RotationManager.LeftKeyCustom.Length - sToCombine5.Length - 1);
+						string sToCombine5 = RotationManager.LeftKeyCustomStore.Substring(0, RotationManager.LeftKeyCustomStore.IndexOf('='));
+						string key5 = RotationManager.LeftKeyCustomStore.Substring(sToCombine5.Length + 1, RotationManager.LeftKeyCustomStore.Length - sToCombine5.Length - 1);
 						if (PlayerPrefs.GetString(sToCombine5) != "")
 						{
 							if (EssKIT_Options.Action__OPTIONS_GetKey(key5, PlayerPrefs.GetString(sToCombine5).Split(',')) != "")
@@ -261,8 +266,8 @@ namespace Essential_Kit
 				}
 				else if (RotationManager.RotationType == _RotationManager._RotationType.TargetObject && RotationManager.KeyFromOptionsRegistry)
 				{
-					string sToCombine6 = RotationManager.KeyToRotateFromOptionsRegistry.Substring(0, RotationManager.KeyToRotateFromOptionsRegistry.IndexOf('='));
-					string key6 = RotationManager.KeyToRotateFromOptionsRegistry.Substring(sToCombine6.Length + 1, RotationManager.KeyToRotateFromOptionsRegistry.Length - sToCombine6.Length - 1);
+					string sToCombine6 = RotationManager.KeyToRotateFromOptionsRegistryStore.Substring(0, RotationManager.KeyToRotateFromOptionsRegistryStore.IndexOf('='));
+					string key6 = RotationManager.KeyToRotateFromOptionsRegistryStore.Substring(sToCombine6.Length + 1, RotationManager.KeyToRotateFromOptionsRegistryStore.Length - sToCombine6.Length - 1);
 					if (PlayerPrefs.GetString(sToCombine6) != "")
 					{
 						if (EssKIT_Options.Action__OPTIONS_GetKey(key6, PlayerPrefs.GetString(sToCombine6).Split(',')) != "")
