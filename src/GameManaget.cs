@@ -67,6 +67,7 @@ public class GameManaget : MonoBehaviour
     public AudioSource EndSound;
     int currentAudio;
     Coroutine musicRoutine;
+    Coroutine leavingRoutine;
 
     private void Awake()
     {
@@ -96,9 +97,15 @@ public class GameManaget : MonoBehaviour
         gameOver = false;
         gameStarted=false;
         
+        // A ship still leaving from the last round must not replace the new one when it is gone.
+        if (leavingRoutine != null)
+        {
+            StopCoroutine(leavingRoutine);
+        }
 
         Camera.main.GetComponent<AddEssential_CameraShake>().CameraShake_Amount = 0.235f;
         Camera.main.GetComponent<AddEssential_CameraShake>().CameraShake_Rate = 4f;
+        harder.SetActive(false);
         currentTimer = 0;
         currentTimerLevel = 0;
         holesCount = 3;
@@ -165,14 +172,14 @@ public class GameManaget : MonoBehaviour
 
 
         // Deletes every PlayerPrefs key, the scoreboard included.
-        if (Input.GetKeyDown(KeyCode.R))
+        if (Input.GetKeyDown(KeyCode.R) && !playerName.isFocused)
         {
             PlayerPrefs.DeleteAll();
         }
 
         #region Game OST
 
-            if (Input.GetKeyDown(KeyCode.E))
+            if (Input.GetKeyDown(KeyCode.E) && !playerName.isFocused)
             {
             currentAudio++;
                 if (currentAudio>=OST.Length)
@@ -191,13 +198,13 @@ public class GameManaget : MonoBehaviour
             #endregion
 
         // These keys and the music keys are read before the gameOver and gameStarted checks, so
-        // they also work in menus.
-        if (Input.GetKeyDown(KeyCode.Alpha1))
+        // they also work in menus; none of them acts while a name is typed into playerName.
+        if (Input.GetKeyDown(KeyCode.Alpha1) && !playerName.isFocused)
         {
             QualitySettings.SetQualityLevel(0);
             Camera.main.GetComponent<Aura2API.AuraCamera>().enabled=true;
         }
-        if (Input.GetKeyDown(KeyCode.Alpha2))
+        if (Input.GetKeyDown(KeyCode.Alpha2) && !playerName.isFocused)
         {
             QualitySettings.SetQualityLevel(1);
             Camera.main.GetComponent<Aura2API.AuraCamera>().enabled=false;
@@ -231,7 +238,7 @@ public class GameManaget : MonoBehaviour
             currentTimer = 0;
             timerInfoStats.text = currentTimer.ToString("F1");
             ShipAnimator.Play("ShipLeavin");
-            StartCoroutine(rotateObject(ShipAnimator.GetComponentInChildren<EssKIT_Camera>().gameObject));
+            leavingRoutine = StartCoroutine(rotateObject(ShipAnimator.GetComponentInChildren<EssKIT_Camera>().gameObject));
             ShipAnimator.GetComponentInChildren<EssKIT_Camera>().enabled=false;
             ShipAnimator.GetComponentInChildren<Collider>().enabled=false;
             EndSound.Play();
@@ -247,9 +254,11 @@ public class GameManaget : MonoBehaviour
             scoreboardContent.text="";
             foreach (var stat in fromMemory)
             {
-                if (stat.Split('-').Length==2)
+                // The level follows the last '-', so a name may hold '-' too.
+                int cut=stat.LastIndexOf('-');
+                if (cut>=0)
                 {
-                    scoreboardContent.text+=stat.Split('-')[0]+" fixed "+stat.Split('-')[1]+" ships\n";
+                    scoreboardContent.text+=stat.Substring(0,cut)+" fixed "+stat.Substring(cut+1)+" ships\n";
                 }
                 
             }
@@ -271,8 +280,9 @@ public class GameManaget : MonoBehaviour
         DefaultAudio.clip=ShipComing;
         DefaultAudio.Play();
 
-        // One second less per ship fixed: with startingTimer 30, the ship at level 5 gets 25 s.
-        currentTimer = startingTimer- currentTimerLevel;
+        // One second less per ship fixed: with startingTimer 30, the ship at level 5 gets 25 s, and
+        // no ship gets less than minimumTime.
+        currentTimer = Mathf.Max(startingTimer- currentTimerLevel, minimumTime);
         ShipAnimator.GetComponentInChildren<EssKIT_Camera>().enabled=true;
         ShipAnimator.GetComponentInChildren<EssKIT_Camera>().RESET();
 
@@ -336,6 +346,11 @@ public class GameManaget : MonoBehaviour
     }
     public void HoleDestoryed()
     {
+        // Holes stay clickable while the ship leaves after game over; they no longer count.
+        if (gameOver)
+        {
+            return;
+        }
         repairedHoles++;
         holesInfoStats.text = repairedHoles.ToString() + " of " + spawnedHoles.ToString() + " issues fixed";
         if (repairedHoles == spawnedHoles)
@@ -349,7 +364,7 @@ public class GameManaget : MonoBehaviour
 
             holesInfoStats.text = "Well Done!\nNext ship arriving...";
             ShipAnimator.Play("ShipLeavin");
-            StartCoroutine(rotateObject(ShipAnimator.GetComponentInChildren<EssKIT_Camera>().gameObject));
+            leavingRoutine = StartCoroutine(rotateObject(ShipAnimator.GetComponentInChildren<EssKIT_Camera>().gameObject));
             ShipAnimator.GetComponentInChildren<EssKIT_Camera>().enabled=false;
             ShipAnimator.GetComponentInChildren<Collider>().enabled=false;
 

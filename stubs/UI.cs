@@ -163,11 +163,29 @@ namespace UnityEngine.UI
     public class InputField : MonoBehaviour
     {
         private string m_Text = "";
+        private bool m_AllowInput;
 
         public string text
         {
             get { return m_Text; }
             set { m_Text = value ?? ""; }
+        }
+
+        // True while the field takes typed keys: from ActivateInputField (clicking into it) until
+        // DeactivateInputField (leaving it).
+        public bool isFocused
+        {
+            get { return m_AllowInput; }
+        }
+
+        public void ActivateInputField()
+        {
+            m_AllowInput = true;
+        }
+
+        public void DeactivateInputField()
+        {
+            m_AllowInput = false;
         }
     }
 }

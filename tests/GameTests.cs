@@ -290,6 +290,10 @@ public class GameTests : EngineTest
         Assert.True(game.harder.activeSelf);
         Assert.Equal(1f, shake.CameraShake_Amount);
         Assert.Equal(8f, shake.CameraShake_Rate);
+        game.currentTimerLevel = 29;
+        game.Win();
+        Run(3.1f);
+        Assert.Equal(10f, game.currentTimer);
     }
 
     [Fact]
@@ -297,7 +301,7 @@ public class GameTests : EngineTest
     {
         PlayerPrefs.SetString("ScoreBoard", "Ann-3_Bob-5_");
         GameManaget game = Menu();
-        game.startingTimer = 3f;
+        game.startingTimer = game.minimumTime = 3f;
         Play(game, 0);
         Run(2.1f);
         float first = float.Parse(game.timerInfoStats.text);
@@ -328,6 +332,9 @@ public class GameTests : EngineTest
         Assert.True(game.gameOver);
         Assert.Equal("you have fixed <b>1</b> ships!", game.finalStats.text);
         Assert.Equal("", game.scoreboardContent.text);
+        // The last hole fixed after the time is up adds no ship to the score to save.
+        game.Win();
+        Assert.Equal(1, game.currentTimerLevel);
     }
 
     [Fact]
@@ -378,6 +385,20 @@ public class GameTests : EngineTest
     }
 
     [Fact]
+    public void Back_RestartWhileShipLeavesKeepsNewShip()
+    {
+        GameManaget game = Round(0);
+        Key(KeyCode.Escape);
+        Press(game.GameOverGUI, "Back");
+        Play(game, 0);
+        Transform ship = Ship(game);
+        Run(3.1f);
+        Assert.Equal(1, game.shipsRoot.childCount);
+        Assert.True(Ship(game) == ship);
+        Assert.Equal(3, Holes(game).Count);
+    }
+
+    [Fact]
     public void Keys_SetQualityVolumetricsAndDeletePrefs()
     {
         GameManaget game = Menu();
@@ -390,6 +411,15 @@ public class GameTests : EngineTest
         Key(KeyCode.Alpha1);
         Assert.Equal(0, QualitySettings.GetQualityLevel());
         Assert.True(aura.enabled);
+        game.playerName.ActivateInputField();
+        Key(KeyCode.R);
+        Key(KeyCode.E);
+        Key(KeyCode.Alpha2);
+        Assert.Equal("Ann-3_", PlayerPrefs.GetString("ScoreBoard"));
+        Assert.Equal("Soundtrack1", game.OSTAudio.clip.name);
+        Assert.Equal(0, QualitySettings.GetQualityLevel());
+        Assert.True(aura.enabled);
+        game.playerName.DeactivateInputField();
         Key(KeyCode.R);
         Assert.Equal("", PlayerPrefs.GetString("ScoreBoard"));
         Assert.Equal("", PlayerPrefs.GetString("Other"));
