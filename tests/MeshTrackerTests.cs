@@ -97,6 +97,29 @@ public class MeshTrackerTests : EngineTest
     }
 
     [Fact]
+    public void Fluid_ClonesOfStartOnStartTemplateRunOneSimulationEach()
+    {
+        // The template placed directly starts itself; each clone runs only the spawner's simulation.
+        MeshTracker_FluidEffect template = Fluid(Vector3.up * 9f, Quaternion.identity);
+        Transform sender = new GameObject("Sender").transform;
+        template.PUBLIC_BlobEffect_Count(1);
+        template.PUBLIC_InstantiateFluidAndSimulateFluid_Effect_Blob(sender);
+        template.PUBLIC_InstantiateFluidAndSimulateFluid_Effect_RightOffset(sender);
+        template.PUBLIC_InstantiateFluidAndSimulateFluid_Effect_LeftOffset(sender);
+        template.PUBLIC_InstantiateFluidAndSimulateFluid(Vector3.zero, Quaternion.Euler(0f, 180f, 0f), 5f, 0f, 1f, 1f);
+        Frames(25);
+        float d = 12f * 25 * Dt - Dt * Dt * 25 * 24;
+        Vector3[] ends = { new Vector3(0f, 0f, d), new Vector3(d, 0f, 0f), new Vector3(-d, 0f, 0f), new Vector3(0f, 0f, -2.5f) };
+        MeshTracker_FluidEffect[] clones = Clones(template);
+        Assert.Equal(ends.Length, clones.Length);
+        for (int i = 0; i < ends.Length; i++)
+        {
+            Near(ends[i], clones[i].transform.position, 0.01f);
+        }
+        Near(new Vector3(0f, 9f, d), template.transform.position, 0.01f);
+    }
+
+    [Fact]
     public void Fluid_CursorSenderStartsHalfUpFromTrackHit()
     {
         GameObject floor = GameObject.CreatePrimitive(PrimitiveType.Cube);

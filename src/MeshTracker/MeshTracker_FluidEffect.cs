@@ -125,6 +125,8 @@ namespace MeshTracker
                 Afl.GetComponent<MeshTracker_Track>().enabled = true;
                 Fl.transform.rotation = Quaternion.Euler(0, StepDivision, 0);
                 StepDivision += FractionRotation;
+                // The clone's simulation is started here alone, not by its Start as well.
+                Afl.StartFluidOnStart = false;
                 Afl.Start();
                 Afl.PUBLIC_SimulateFluid();
             }
@@ -144,6 +146,7 @@ namespace MeshTracker
             Afl.GetComponent<MeshTracker_Track>().enabled = true;
             // Turned 90 degrees to the right of Location's facing; the left variant uses -90.
             Fl.transform.rotation = Location.rotation * Quaternion.Euler(0,90,0);
+            Afl.StartFluidOnStart = false;
             Afl.Start();
             Afl.PUBLIC_SimulateFluid();
         }
@@ -161,6 +164,7 @@ namespace MeshTracker
             Afl.enabled = true;
             Afl.GetComponent<MeshTracker_Track>().enabled = true;
             Fl.transform.rotation = Location.rotation * Quaternion.Euler(0,-90,0);
+            Afl.StartFluidOnStart = false;
             Afl.Start();
             Afl.PUBLIC_SimulateFluid();
         }
@@ -177,6 +181,7 @@ namespace MeshTracker
             Afl.FluidDrag = Drag;
             Afl.FluidStartSize = StartSize;
             Afl.FluidEndSize = EndSize;
+            Afl.StartFluidOnStart = false;
             Afl.Start();
             Afl.PUBLIC_SimulateFluid();
         }
