@@ -115,6 +115,13 @@ public class EventTriggerTests : EngineTest
         Input.Press(KeyCode.Mouse0);
         Engine.Frame(0.02f);
         Assert.Equal("Clicked", label.text);
+        // Disabled after the action: a second click does nothing.
+        label.text = "";
+        Input.Release(KeyCode.Mouse0);
+        Engine.Frame(0.02f);
+        Input.Press(KeyCode.Mouse0);
+        Engine.Frame(0.02f);
+        Assert.Equal("", label.text);
     }
 
     [Fact]
@@ -139,8 +146,8 @@ public class EventTriggerTests : EngineTest
         stranger.transform.position = new Vector3(20f, 0f, 0f);
         Engine.Run(0.1f, 0.02f);
         Assert.Equal(1, exit[0]);
-        // Disabling after the action stops polling only; contact messages keep coming.
-        Assert.True(stay[0] >= 4);
+        // Disabled after the action, later contact messages are ignored.
+        Assert.Equal(1, stay[0]);
         Assert.False(st.enabled);
     }
 
@@ -199,6 +206,19 @@ public class EventTriggerTests : EngineTest
         iv.RenderEventTrigger();
         iv.RenderEventTrigger();
         Assert.Equal(3, Spawned());
+
+        // No spawn location: the copy appears at the sender, parented or by interval.
+        GameObject from = new GameObject("From");
+        from.transform.position = new Vector3(0f, 7f, 0f);
+        Action<Sector> at = x =>
+        {
+            x.etEvent_catInstantiate_SourceToInstantiate = prefab;
+            x.etEvent_catInstantiate_ParentToInstantiate = parent;
+        };
+        Fire(Cat.Instantiate, at, from);
+        Fire(Cat.Instantiate, at, from, false);
+        Assert.Equal(2, Array.FindAll(Object.FindObjectsOfType(typeof(EtSpawned)), o => ((EtSpawned)o).transform.position == from.transform.position).Length);
+        Assert.Equal(3, parent.childCount);
 
         // Copying the sender, by count or by interval: each copy takes its name and is pushed
         // along the fixed vector (gravity is off on the copies).
@@ -266,7 +286,7 @@ public class EventTriggerTests : EngineTest
     [Fact]
     public void Keyboard_HeldPressedReleasedAndRegistryKey()
     {
-        int[] held = { 0 }, pressed = { 0 }, up = { 0 }, fire = { 0 };
+        int[] held = { 0 }, pressed = { 0 }, up = { 0 }, fire = { 0 }, unset = { 0 };
         GameObject go = new GameObject("Keys");
         Key(go, Kb.KeyDown, held);
         Key(go, Kb.KeyPressed, pressed);
@@ -279,6 +299,8 @@ public class EventTriggerTests : EngineTest
         EssKIT_EventTrigger r = Key(off, Kb.KeyPressed, fire, true);
         r.etEventSelection_Mouse_SpecialKeyInput = true;
         r.etEventSelection_Mouse_CustomSpecialInput = "GAME.KeyboardSettings=Fire";
+        // A name with no stored key falls back to the inspector key.
+        Key(off, Kb.KeyPressed, unset).etEventSelection_Mouse_SpecialKeyInput = true;
         off.SetActive(true);
 
         Input.Press(KeyCode.Space);
@@ -290,6 +312,7 @@ public class EventTriggerTests : EngineTest
         Engine.Frame(0.1f);
         Assert.Equal(1, up[0]);
         Assert.Equal(3, held[0]);
+        Assert.Equal(1, unset[0]);
 
         Input.Press(KeyCode.F);
         Engine.Frame(0.1f);
@@ -421,6 +444,8 @@ public class EventTriggerTests : EngineTest
         Assert.Equal(new Vector3(1f, 5f, 0f), players[0].transform.position);
         Assert.Equal(new Vector3(31f, 5f, 0f), players[1].transform.position);
         Assert.Equal(new Vector3(10f, 0f, 0f), marker.position);
+        // No sender to offset from: nothing moves, and the trigger still completes.
+        Assert.False(Fire(Cat.Transform, x => x.etEvent_catTransform__TriggeredObject = x.etEvent_catTransform_SetLocationByOffsetMovemet = true).enabled);
     }
 
     [Fact]
@@ -466,6 +491,19 @@ public class EventTriggerTests : EngineTest
         Assert.Equal(goal.position, target.position);
         Assert.Equal(Quaternion.identity, target.rotation);
         Assert.Equal(goal.localScale, target.localScale);
+
+        // A kept location or a negative angle still ends the ease.
+        Fire(Cat.Transform, x =>
+        {
+            x.etEvent_catTransform_TargetTransform = target;
+            x.etEvent_catTransform_KeepLocation = x.etEvent_catTransform_EnableLinearInterpolation = true;
+            x.etEvent_catTransform_RotateToRotation = new Vector3(0f, -90f, 0f);
+        });
+        Engine.Run(0.5f, 0.05f);
+        Assert.Equal(270f, target.eulerAngles.y, 2);
+        target.position = target.localScale = Vector3.one * 5f;
+        Engine.Frame(0.05f);
+        Assert.Equal(Vector3.one * 10f, target.position + target.localScale);
     }
 
     [Fact]
@@ -508,12 +546,17 @@ public class EventTriggerTests : EngineTest
         });
         Assert.Same(box, item.parent);
         Assert.Equal(box.position, item.position);
+        GameObject rider = new GameObject("Rider");
+        Fire(Cat.SetParent, x => { x.etEvent_catSetParent__TriggeredObject = true; x.etEvent_catSetParent_TargetTransformForParenting = box; }, rider);
+        Assert.Same(box, rider.transform.parent);
+        Assert.Equal(Vector3.zero, rider.transform.position);
 
         Animation anim = new GameObject("Anim").AddComponent<Animation>();
         AnimationClip open = new AnimationClip { name = "Open", length = 1f };
         anim.AddClip(open, "Open");
         Fire(Cat.Animation, x => { x.etEvent_catAnimation_TargetObjectWithAnim = anim; x.etEvent_catAnimation_SpecificAnimation = true; x.etEvent_catAnimation_AnimationToPlay = open; });
         Assert.True(anim.IsPlaying("Open"));
+        Assert.False(Fire(Cat.Animation, x => { }).enabled);
 
         Rigidbody rb = new GameObject("Rb").AddComponent<Rigidbody>();
         Fire(Cat.Rigidbody, x =>

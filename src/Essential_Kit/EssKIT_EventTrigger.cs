@@ -299,14 +299,15 @@ namespace Essential_Kit
 
                             // The stored PlayerPrefs value is read as a comma-separated list. The
                             // custom input is replaced only when that list exists and the lookup
-                            // returns a non-empty result; otherwise the inspector text stays as
-                            // the key name.
+                            // returns a non-empty result; otherwise the inspector key is used.
                             if(PlayerPrefs.GetString(_GroupKEY) != "" && EssKIT_Options.Action__OPTIONS_GetKey(_Variable, PlayerPrefs.GetString(_GroupKEY).Split(',')) != "")
                             {
                                 // This overwrites the serialized field at runtime, so Update later
                                 // passes the resolved key name to Input.
                                 etEventSelection_Mouse_CustomSpecialInput = EssKIT_Options.Action__OPTIONS_GetKey(_Variable, PlayerPrefs.GetString(_GroupKEY).Split(','));
                             }
+                            else
+                                etEventSelection_Mouse_SpecialKeyInput = false;
                         }
                     }
                     // Only keyboard setups need work in Awake; every other event type needs no
@@ -439,7 +440,7 @@ namespace Essential_Kit
         // Trigger events
         private void OnTriggerEnter(Collider other)
         {
-            if (etEventSelection == etEventSelection_Internal.Trigger && etEventType_Trigger == etEventType_TriggerInternal.OnTriggerEnter)
+            if (enabled && etEventSelection == etEventSelection_Internal.Trigger && etEventType_Trigger == etEventType_TriggerInternal.OnTriggerEnter)
             {
                 // Messages caused by this object's own collider are ignored.
                 if (other.gameObject == gameObject) return;
@@ -452,7 +453,7 @@ namespace Essential_Kit
         }
         private void OnTriggerStay(Collider other)
         {
-            if (etEventSelection == etEventSelection_Internal.Trigger && etEventType_Trigger == etEventType_TriggerInternal.OnTriggerStay)
+            if (enabled && etEventSelection == etEventSelection_Internal.Trigger && etEventType_Trigger == etEventType_TriggerInternal.OnTriggerStay)
             {
                 if (other.gameObject == gameObject) return;
                 if (etAllowAllEntities) { etEvent_RenderEventTrigger(other.gameObject); return; }
@@ -461,7 +462,7 @@ namespace Essential_Kit
         }
         private void OnTriggerExit(Collider other)
         {
-            if (etEventSelection == etEventSelection_Internal.Trigger && etEventType_Trigger == etEventType_TriggerInternal.OnTriggerExit)
+            if (enabled && etEventSelection == etEventSelection_Internal.Trigger && etEventType_Trigger == etEventType_TriggerInternal.OnTriggerExit)
             {
                 if (other.gameObject == gameObject) return;
                 if (etAllowAllEntities) { etEvent_RenderEventTrigger(other.gameObject); return; }
@@ -471,7 +472,7 @@ namespace Essential_Kit
         //Collision Events
         private void OnCollisionEnter(Collision collision)
         {
-            if (etEventSelection == etEventSelection_Internal.Collision && etEventType_Collision == etEventType_CollisionInternal.OnCollisionEnter)
+            if (enabled && etEventSelection == etEventSelection_Internal.Collision && etEventType_Collision == etEventType_CollisionInternal.OnCollisionEnter)
             {
                 // Collisions with this object itself never fire the action.
                 if (collision.gameObject == gameObject) return;
@@ -481,7 +482,7 @@ namespace Essential_Kit
         }
         private void OnCollisionStay(Collision collision)
         {
-            if (etEventSelection == etEventSelection_Internal.Collision && etEventType_Collision == etEventType_CollisionInternal.OnCollisionStay)
+            if (enabled && etEventSelection == etEventSelection_Internal.Collision && etEventType_Collision == etEventType_CollisionInternal.OnCollisionStay)
             {
                 if (collision.gameObject == gameObject) return;
                 if (etAllowAllEntities) { etEvent_RenderEventTrigger(collision.gameObject); return; }
@@ -490,7 +491,7 @@ namespace Essential_Kit
         }
         private void OnCollisionExit(Collision collision)
         {
-            if (etEventSelection == etEventSelection_Internal.Collision && etEventType_Collision == etEventType_CollisionInternal.OnCollisionExit)
+            if (enabled && etEventSelection == etEventSelection_Internal.Collision && etEventType_Collision == etEventType_CollisionInternal.OnCollisionExit)
             {
                 if (collision.gameObject == gameObject) return;
                 if (etAllowAllEntities) { etEvent_RenderEventTrigger(collision.gameObject); return; }
@@ -502,22 +503,22 @@ namespace Essential_Kit
         {
             // Mouse messages need a collider on this object. The object itself is passed as the
             // sender.
-            if (etEventSelection == etEventSelection_Internal.Mouse && etEventType_Mouse == etEventType_MouseInternal.OnMouseEnter)
+            if (enabled && etEventSelection == etEventSelection_Internal.Mouse && etEventType_Mouse == etEventType_MouseInternal.OnMouseEnter)
                 etEvent_RenderEventTrigger(gameObject);
         }
         private void OnMouseOver()
         {
-            if (etEventSelection == etEventSelection_Internal.Mouse && etEventType_Mouse == etEventType_MouseInternal.OnMouseOver)
+            if (enabled && etEventSelection == etEventSelection_Internal.Mouse && etEventType_Mouse == etEventType_MouseInternal.OnMouseOver)
                 etEvent_RenderEventTrigger(gameObject);
         }
         private void OnMouseExit()
         {
-            if (etEventSelection == etEventSelection_Internal.Mouse && etEventType_Mouse == etEventType_MouseInternal.OnMouseExit)
+            if (enabled && etEventSelection == etEventSelection_Internal.Mouse && etEventType_Mouse == etEventType_MouseInternal.OnMouseExit)
                 etEvent_RenderEventTrigger(gameObject);
         }
         private void OnMouseDown()
         {
-            if (etEventSelection == etEventSelection_Internal.Mouse && etEventType_Mouse == etEventType_MouseInternal.OnMouseDown)
+            if (enabled && etEventSelection == etEventSelection_Internal.Mouse && etEventType_Mouse == etEventType_MouseInternal.OnMouseDown)
                 etEvent_RenderEventTrigger(gameObject);
         }
 
@@ -695,8 +696,8 @@ namespace Essential_Kit
                                     {
                                         _Object.transform.parent = etEventSector.etEvent_catInstantiate_ParentToInstantiate;
 
-                                        _Object.transform.position = etEventSector.etEvent_catInstantiate_LocationToInstantiate.position;
-                                        _Object.transform.rotation = etEventSector.etEvent_catInstantiate_LocationToInstantiate.rotation;
+                                        _Object.transform.position = _pos;
+                                        _Object.transform.rotation = _rot;
 
                                         // With a mirrored parent (negative Y scale), the local
                                         // scale is flipped as well, so a scale of (1,1,1) becomes
@@ -786,8 +787,8 @@ namespace Essential_Kit
                                 {
                                     _Object.transform.parent = etEventSector.etEvent_catInstantiate_ParentToInstantiate;
 
-                                    _Object.transform.position = etEventSector.etEvent_catInstantiate_LocationToInstantiate.position;
-                                    _Object.transform.rotation = etEventSector.etEvent_catInstantiate_LocationToInstantiate.rotation;
+                                    _Object.transform.position = _pos;
+                                    _Object.transform.rotation = _rot;
 
                                     if (_Object.transform.parent.localScale.y < 0)
                                         _Object.transform.localScale = _Object.transform.localScale * -1;
@@ -1005,7 +1006,8 @@ namespace Essential_Kit
                                             _cameraCache = sender.transform;
                                         }
                                     }
-                                    _CachedPos = _cameraCache.position;
+                                    if (_cameraCache)
+                                        _CachedPos = _cameraCache.position;
                                 }
                             }
                         }
@@ -1091,9 +1093,13 @@ namespace Essential_Kit
                                 if (etEventSector.etEvent_catSetParent_ResetLocalScale)
                                     sender.transform.localScale = Vector3.one;
 
-                                // The sender is lifted 0.3 units in world space after reparenting.
-                                sender.transform.position += Vector3.up * 0.3f;
-                                sender.GetComponentInChildren<EssKIT_Movement>().Moving = false;
+                                // A sender that moves itself is lifted 0.3 units in world space
+                                // after reparenting.
+                                if (sender.GetComponentInChildren<EssKIT_Movement>())
+                                {
+                                    sender.transform.position += Vector3.up * 0.3f;
+                                    sender.GetComponentInChildren<EssKIT_Movement>().Moving = false;
+                                }
                             }
                         }
                         break;
@@ -1119,7 +1125,7 @@ namespace Essential_Kit
                                 etEventSector.etEvent_catAnimation_TargetObjectWithAnim.Play();
                             }
                         }
-                        else
+                        else if (sender)
                         {
                             //If SPecific animation is true, then play that assigned animation
                             if (etEventSector.etEvent_catAnimation_SpecificAnimation && etEventSector.etEvent_catAnimation_AnimationToPlay && sender.GetComponent<Animation>())
@@ -1456,7 +1462,7 @@ namespace Essential_Kit
             if (etDisableEventTriggerAfterAction)
             {
                 // Disabling stops Update, so keyboard and raycast polling end; physics and mouse
-                // messages still arrive at a disabled component.
+                // messages still arrive at a disabled component, and the handlers ignore them.
                 this.enabled = false;
 
                 // Stopping by name only reaches coroutines that were started by name; the ones
@@ -1510,14 +1516,18 @@ namespace Essential_Kit
             while (inst < etEventSector.etEvent_catInstantiate_countOfInstantiations)
             {
                 GameObject _Object = null;
+                // Without a spawn location the copy appears at the sender, as on the instant path.
+                Transform _At = etEventSector.etEvent_catInstantiate_LocationToInstantiate ? etEventSector.etEvent_catInstantiate_LocationToInstantiate : Sender ? Sender.transform : null;
+                Vector3 _pos = _At ? _At.position : Vector3.zero;
+                Quaternion _rot = _At ? _At.rotation : Quaternion.identity;
 
                 if (etEventSector.etEvent_catInstantiate_TriggeredObject && Sender)
                 {
-                    _Object = Instantiate(Sender, etEventSector.etEvent_catInstantiate_LocationToInstantiate.position, etEventSector.etEvent_catInstantiate_LocationToInstantiate.rotation);
+                    _Object = Instantiate(Sender, _pos, _rot);
                 }
                 else
                 {
-                    _Object = Instantiate(etEventSector.etEvent_catInstantiate_SourceToInstantiate, etEventSector.etEvent_catInstantiate_LocationToInstantiate.position, etEventSector.etEvent_catInstantiate_LocationToInstantiate.rotation);
+                    _Object = Instantiate(etEventSector.etEvent_catInstantiate_SourceToInstantiate, _pos, _rot);
                 }
                 _Object.name = etEventSector.etEvent_catInstantiate_TriggeredObject && Sender ? Sender.name : etEventSector.etEvent_catInstantiate_SourceToInstantiate.name;
 
@@ -1561,13 +1571,10 @@ namespace Essential_Kit
             Vector3 start_SCA = etEventSector.etEvent_catTransform_TargetTransform.localScale;
             float timeElapsed = 0f;
 
-            // The loop ends only when the magnitudes of position, Euler rotation and scale each
-            // approximately match their targets, so two different vectors of equal length also
-            // count as arrived.
-            while (!Mathf.Approximately(etEventSector.etEvent_catTransform_TargetTransform.position.magnitude, (Origin + etEventSector.etEvent_catTransform_MoveToLocation).magnitude) ||
-                !Mathf.Approximately(etEventSector.etEvent_catTransform_TargetTransform.rotation.eulerAngles.magnitude, etEventSector.etEvent_catTransform_RotateToRotation.magnitude) ||
-                !Mathf.Approximately(etEventSector.etEvent_catTransform_TargetTransform.localScale.magnitude, etEventSector.etEvent_catTransform_Scale.magnitude))
+            // The loop ends once the frame that passes LerpSpeed seconds has set the final values.
+            while (timeElapsed <= etEventSector.etEvent_catTransform_LerpSpeed)
             {
+                timeElapsed += Time.deltaTime;
                 if (etEventSector.etEvent_catTransform_KeepLocation == false)
                     etEventSector.etEvent_catTransform_TargetTransform.position = Vector3.Lerp(start_POS, Origin + etEventSector.etEvent_catTransform_MoveToLocation, timeElapsed / etEventSector.etEvent_catTransform_LerpSpeed);
                 if (etEventSector.etEvent_catTransform_KeepRotation == false)
@@ -1575,7 +1582,6 @@ namespace Essential_Kit
                 if (etEventSector.etEvent_catTransform_KeepScale == false)
                     etEventSector.etEvent_catTransform_TargetTransform.localScale = Vector3.Lerp(start_SCA, etEventSector.etEvent_catTransform_Scale, timeElapsed / etEventSector.etEvent_catTransform_LerpSpeed);
 
-                timeElapsed += Time.deltaTime;
                 yield return new WaitForEndOfFrame();
             }
         }
