@@ -61,17 +61,17 @@ namespace Essential_Kit
 
             if (ControlByKeys && KeyToUseFromOptionsRegistry)
             {
-                // KeyRegistryToControl must hold "prefsKey=optionName" with at least one '='.
-                // Without '=', IndexOf gives -1 and Substring throws here. k1 is the text before
-                // the first '=' and k2 everything after it.
-                string k1 = KeyRegistryToControl.Substring(0, KeyRegistryToControl.IndexOf('='));
-                string k2 = KeyRegistryToControl.Substring(k1.Length + 1, KeyRegistryToControl.Length - k1.Length - 1);
+                // KeyRegistryToControl must hold "prefsKey=keyName" with at least one '='.
+                // Without '=', IndexOf gives -1 and Substring throws here. prefsKey is the text
+                // before the first '=' and keyName everything after it.
+                string prefsKey = KeyRegistryToControl.Substring(0, KeyRegistryToControl.IndexOf('='));
+                string keyName = KeyRegistryToControl.Substring(prefsKey.Length + 1, KeyRegistryToControl.Length - prefsKey.Length - 1);
                 // PlayerPrefs returns an empty string for a missing key, so the configured value
-                // stays in place unless saved options exist and resolve k2 to a non-empty key
+                // stays in place unless saved options exist and resolve keyName to a non-empty key
                 // name. That name is later passed to Input.GetKey(string).
-                if (PlayerPrefs.GetString(k1) != "")
-                    if (EssKIT_Options.Action__OPTIONS_GetKey(k2, PlayerPrefs.GetString(k1).Split(',')) != "")
-                        KeyRegistryToControl = EssKIT_Options.Action__OPTIONS_GetKey(k2, PlayerPrefs.GetString(k1).Split(','));
+                if (PlayerPrefs.GetString(prefsKey) != "")
+                    if (EssKIT_Options.Action__OPTIONS_GetKey(keyName, PlayerPrefs.GetString(prefsKey).Split(',')) != "")
+                        KeyRegistryToControl = EssKIT_Options.Action__OPTIONS_GetKey(keyName, PlayerPrefs.GetString(prefsKey).Split(','));
             }
         }
         /// <summary>
@@ -163,28 +163,28 @@ namespace Essential_Kit
 
                 // When true, mouse movement turns the orbit. With ControlByKeys on, it is true
                 // only while the chosen key is held.
-                bool ignore = true;
+                bool turnByMouse = true;
                 if (ControlByKeys)
                 {
                     if (KeyToUseFromOptionsRegistry)
                     {
                         if (Input.GetKey(KeyRegistryToControl))
                         {
-                            ignore = true;
+                            turnByMouse = true;
                         }
-                        else ignore = false;
+                        else turnByMouse = false;
                     }
                     else
                     {
                         if (Input.GetKey(KeyToControl))
                         {
-                            ignore = true;
+                            turnByMouse = true;
                         }
-                        else ignore = false;
+                        else turnByMouse = false;
                     }
                 }
 
-                if (ignore)
+                if (turnByMouse)
                 {
                     // Horizontal speed grows with distance. With xSpeed 120 and distance 5, one
                     // unit of axis input adds 120 * 5 * 0.02 = 12 degrees.
@@ -269,28 +269,28 @@ namespace Essential_Kit
                 if (!target) { Debug.Log("Essential Kit - Camera: no target source"); return; }
                 if (!RotationHelper) RotationHelper = new GameObject(this.name + "_RotHelper");
 
-                bool ignore = true;
+                bool turnByMouse = true;
                 if (ControlByKeys)
                 {
                     if (KeyToUseFromOptionsRegistry)
                     {
                         if (Input.GetKey(KeyRegistryToControl))
                         {
-                            ignore = true;
+                            turnByMouse = true;
                         }
-                        else ignore = false;
+                        else turnByMouse = false;
                     }
                     else
                     {
                         if (Input.GetKey(KeyToControl))
                         {
-                            ignore = true;
+                            turnByMouse = true;
                         }
-                        else ignore = false;
+                        else turnByMouse = false;
                     }
                 }
 
-                if (ignore)
+                if (turnByMouse)
                 {
                     x += Input.GetAxis("Mouse X") * xSpeed * distance * 0.02f;
                     y -= Input.GetAxis("Mouse Y") * ySpeed * 0.02f;
