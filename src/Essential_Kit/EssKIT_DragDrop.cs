@@ -1,4 +1,3 @@
-using Essential_Kit;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -106,14 +105,14 @@ namespace Essential_Kit
             // If KeyToUseFromOptionsRegistry then look if key is availible in the Options Registry
             if (KeyToUseFromOptionsRegistry)
             {
-                string shortCut1 = KeyRegistryToControl.Substring(0, KeyRegistryToControl.IndexOf('='));
-                string shortCut2 = KeyRegistryToControl.Substring((shortCut1.Length + 1), (KeyRegistryToControl.Length - shortCut1.Length - 1));
+                string prefsKey = KeyRegistryToControl.Substring(0, KeyRegistryToControl.IndexOf('='));
+                string keyName = KeyRegistryToControl.Substring(prefsKey.Length + 1, KeyRegistryToControl.Length - prefsKey.Length - 1);
 
-                if (PlayerPrefs.GetString(shortCut1) != "")
+                if (PlayerPrefs.GetString(prefsKey) != "")
                 {
-                    if (EssKIT_Options.Action__OPTIONS_GetKey(shortCut2, PlayerPrefs.GetString(shortCut1).Split(',')) != "")
+                    if (EssKIT_Options.Action__OPTIONS_GetKey(keyName, PlayerPrefs.GetString(prefsKey).Split(',')) != "")
                     {
-                        KeyRegistryToControl = EssKIT_Options.Action__OPTIONS_GetKey(shortCut2, PlayerPrefs.GetString(shortCut1).Split(','));
+                        KeyRegistryToControl = EssKIT_Options.Action__OPTIONS_GetKey(keyName, PlayerPrefs.GetString(prefsKey).Split(','));
                     }
                 }
             }
@@ -443,8 +442,8 @@ namespace Essential_Kit
 
             StartedUIPos = DragSource.position;
 
-            XOff = (DragSource.position.x - Input.mousePosition.x);
-            YOff = (DragSource.position.y - Input.mousePosition.y);
+            XOff = DragSource.position.x - Input.mousePosition.x;
+            YOff = DragSource.position.y - Input.mousePosition.y;
             INTERNAL_Dragging = true;
             EVENT_INTERNAL_OnSelect();
         }
@@ -517,7 +516,7 @@ namespace Essential_Kit
             EventTrigger.Entry trigger2 = new EventTrigger.Entry();
 
             trigger.eventID = EventTriggerType.BeginDrag;
-            trigger.callback.AddListener((UnityEngine.EventSystems.BaseEventData a) => { Internal_BeginDragUI((RectTransform)target); });
+            trigger.callback.AddListener((UnityEngine.EventSystems.BaseEventData a) => { Internal_BeginDragUI(target); });
             trigger2.eventID = EventTriggerType.EndDrag;
             trigger2.callback.AddListener((UnityEngine.EventSystems.BaseEventData a) => { Internal_EndDragUI(); });
 
@@ -626,18 +625,16 @@ namespace Essential_Kit
                 loc = Camera.main.ScreenToWorldPoint(loc) + DragObjectOffset;
             }
 
-            Vector3 v3 = loc;
-
             if (EnableLinearInterpolation)
             {
-                DragSource.position = Vector3.Lerp(DragSource.position, v3, Time.deltaTime * LinearInterpolationSpeed);
+                DragSource.position = Vector3.Lerp(DragSource.position, loc, Time.deltaTime * LinearInterpolationSpeed);
                 if (RotateBySurface)
                     if (HitSurface)
                         DragSource.rotation = Quaternion.LookRotation(Vector3.up);
             }
             else
             {
-                DragSource.position = v3;
+                DragSource.position = loc;
                 if (RotateBySurface)
                     if (HitSurface)
                         DragSource.rotation = Quaternion.LookRotation(Vector3.up);
@@ -769,7 +766,7 @@ namespace Essential_Kit
 
         bool editorSettings_movementType = true;
         bool editorSettings_restrictions;
-        bool editorSettings_mmoving = true;
+        bool editorSettings_moving = true;
         bool editorSettings_effects = true;
         bool editorSettings_controlling = true;
 
@@ -972,8 +969,8 @@ namespace Essential_Kit
                 }
             }
 
-            editorSettings_mmoving = EditorGUILayout.Foldout(editorSettings_mmoving, "Movement Restrictions");
-            if (editorSettings_mmoving)
+            editorSettings_moving = EditorGUILayout.Foldout(editorSettings_moving, "Movement Restrictions");
+            if (editorSettings_moving)
             {
                 if (!DragDrop2DBool)
                 {
@@ -1057,17 +1054,17 @@ namespace Essential_Kit
             {
                 GUILayout.BeginHorizontal();
                 EditorGUILayout.PropertyField(KeyToUseFromOptionsRegistry, new GUIContent("Use options registry?"));
-                string shortCut1 = KeyRegistryToControl.stringValue.Substring(0, KeyRegistryToControl.stringValue.IndexOf('='));
-                string shortCut2 = KeyRegistryToControl.stringValue.Substring((shortCut1.Length + 1), (KeyRegistryToControl.stringValue.Length - shortCut1.Length - 1));
-                if (PlayerPrefs.GetString(shortCut1) == "")
+                string prefsKey = KeyRegistryToControl.stringValue.Substring(0, KeyRegistryToControl.stringValue.IndexOf('='));
+                string keyName = KeyRegistryToControl.stringValue.Substring(prefsKey.Length + 1, KeyRegistryToControl.stringValue.Length - prefsKey.Length - 1);
+                if (PlayerPrefs.GetString(prefsKey) == "")
                     EditorGUILayout.LabelField("Warning: Loading failed!", EditorStyles.boldLabel);
-                else if (EssKIT_Options.Action__OPTIONS_GetKey(shortCut2, PlayerPrefs.GetString(shortCut1).Split(',')) == "")
+                else if (EssKIT_Options.Action__OPTIONS_GetKey(keyName, PlayerPrefs.GetString(prefsKey).Split(',')) == "")
                     EditorGUILayout.LabelField("Warning: Loading failed!", EditorStyles.boldLabel);
                 else
                 {
                     string loadedKey = KeyRegistryToControl.stringValue;
                     if (useKeyRegistry)
-                        loadedKey = EssKIT_Options.Action__OPTIONS_GetKey(shortCut2, PlayerPrefs.GetString(shortCut1).Split(','));
+                        loadedKey = EssKIT_Options.Action__OPTIONS_GetKey(keyName, PlayerPrefs.GetString(prefsKey).Split(','));
                     EditorGUILayout.LabelField(loadedKey, EditorStyles.boldLabel);
                 }
                 GUILayout.EndHorizontal();
