@@ -209,31 +209,31 @@ namespace Essential_Kit
 			try
 			{
 				//Get custom input used for movement
-				string sToCombine = InputKeyboard.RightCustomStore.Substring(0, InputKeyboard.RightCustomStore.IndexOf('='));
-				string key = InputKeyboard.RightCustomStore.Substring(sToCombine.Length + 1, InputKeyboard.RightCustomStore.Length - sToCombine.Length - 1);
-				if (PlayerPrefs.GetString(sToCombine) != "")
+				string prefsKey = InputKeyboard.RightCustomStore.Substring(0, InputKeyboard.RightCustomStore.IndexOf('='));
+				string keyName = InputKeyboard.RightCustomStore.Substring(prefsKey.Length + 1, InputKeyboard.RightCustomStore.Length - prefsKey.Length - 1);
+				if (PlayerPrefs.GetString(prefsKey) != "")
 				{
-					if (EssKIT_Options.Action__OPTIONS_GetKey(key, PlayerPrefs.GetString(sToCombine).Split(',')) != "")
+					if (EssKIT_Options.Action__OPTIONS_GetKey(keyName, PlayerPrefs.GetString(prefsKey).Split(',')) != "")
 					{
-						InputKeyboard.RightCustom = EssKIT_Options.Action__OPTIONS_GetKey(key, PlayerPrefs.GetString(sToCombine).Split(','));
+						InputKeyboard.RightCustom = EssKIT_Options.Action__OPTIONS_GetKey(keyName, PlayerPrefs.GetString(prefsKey).Split(','));
 					}
 				}
-				string sToCombine2 = InputKeyboard.LeftCustomStore.Substring(0, InputKeyboard.LeftCustomStore.IndexOf('='));
-				string key2 = InputKeyboard.LeftCustomStore.Substring(sToCombine2.Length + 1, InputKeyboard.LeftCustomStore.Length - sToCombine2.Length - 1);
-				if (PlayerPrefs.GetString(sToCombine2) != "")
+				string prefsKey2 = InputKeyboard.LeftCustomStore.Substring(0, InputKeyboard.LeftCustomStore.IndexOf('='));
+				string keyName2 = InputKeyboard.LeftCustomStore.Substring(prefsKey2.Length + 1, InputKeyboard.LeftCustomStore.Length - prefsKey2.Length - 1);
+				if (PlayerPrefs.GetString(prefsKey2) != "")
 				{
-					if (EssKIT_Options.Action__OPTIONS_GetKey(key2, PlayerPrefs.GetString(sToCombine2).Split(',')) != "")
+					if (EssKIT_Options.Action__OPTIONS_GetKey(keyName2, PlayerPrefs.GetString(prefsKey2).Split(',')) != "")
 					{
-						InputKeyboard.LeftCustom = EssKIT_Options.Action__OPTIONS_GetKey(key2, PlayerPrefs.GetString(sToCombine2).Split(','));
+						InputKeyboard.LeftCustom = EssKIT_Options.Action__OPTIONS_GetKey(keyName2, PlayerPrefs.GetString(prefsKey2).Split(','));
 					}
 				}
-				string sToCombine3 = InputKeyboard.JumpCustomStore.Substring(0, InputKeyboard.JumpCustomStore.IndexOf('='));
-				string key3 = InputKeyboard.JumpCustomStore.Substring(sToCombine3.Length + 1, InputKeyboard.JumpCustomStore.Length - sToCombine3.Length - 1);
-				if (PlayerPrefs.GetString(sToCombine3) != "")
+				string prefsKey3 = InputKeyboard.JumpCustomStore.Substring(0, InputKeyboard.JumpCustomStore.IndexOf('='));
+				string keyName3 = InputKeyboard.JumpCustomStore.Substring(prefsKey3.Length + 1, InputKeyboard.JumpCustomStore.Length - prefsKey3.Length - 1);
+				if (PlayerPrefs.GetString(prefsKey3) != "")
 				{
-					if (EssKIT_Options.Action__OPTIONS_GetKey(key3, PlayerPrefs.GetString(sToCombine3).Split(',')) != "")
+					if (EssKIT_Options.Action__OPTIONS_GetKey(keyName3, PlayerPrefs.GetString(prefsKey3).Split(',')) != "")
 					{
-						InputKeyboard.JumpCustom = EssKIT_Options.Action__OPTIONS_GetKey(key3, PlayerPrefs.GetString(sToCombine3).Split(','));
+						InputKeyboard.JumpCustom = EssKIT_Options.Action__OPTIONS_GetKey(keyName3, PlayerPrefs.GetString(prefsKey3).Split(','));
 					}
 				}
 
@@ -244,35 +244,35 @@ namespace Essential_Kit
 					{
 						// As for movement, the paths are read from the Store copies, since the
 						// refresh overwrites the Custom fields with plain key names.
-						string sToCombine4 = RotationManager.RightKeyCustomStore.Substring(0, RotationManager.RightKeyCustomStore.IndexOf('='));
-						string key4 = RotationManager.RightKeyCustomStore.Substring(sToCombine4.Length + 1, RotationManager.RightKeyCustomStore.Length - sToCombine4.Length - 1);
-						if (PlayerPrefs.GetString(sToCombine4) != "")
+						string prefsKey4 = RotationManager.RightKeyCustomStore.Substring(0, RotationManager.RightKeyCustomStore.IndexOf('='));
+						string keyName4 = RotationManager.RightKeyCustomStore.Substring(prefsKey4.Length + 1, RotationManager.RightKeyCustomStore.Length - prefsKey4.Length - 1);
+						if (PlayerPrefs.GetString(prefsKey4) != "")
 						{
-							if (EssKIT_Options.Action__OPTIONS_GetKey(key4, PlayerPrefs.GetString(sToCombine4).Split(',')) != "")
+							if (EssKIT_Options.Action__OPTIONS_GetKey(keyName4, PlayerPrefs.GetString(prefsKey4).Split(',')) != "")
 							{
-								RotationManager.RightKeyCustom = EssKIT_Options.Action__OPTIONS_GetKey(key4, PlayerPrefs.GetString(sToCombine4).Split(','));
+								RotationManager.RightKeyCustom = EssKIT_Options.Action__OPTIONS_GetKey(keyName4, PlayerPrefs.GetString(prefsKey4).Split(','));
 							}
 						}
-						string sToCombine5 = RotationManager.LeftKeyCustomStore.Substring(0, RotationManager.LeftKeyCustomStore.IndexOf('='));
-						string key5 = RotationManager.LeftKeyCustomStore.Substring(sToCombine5.Length + 1, RotationManager.LeftKeyCustomStore.Length - sToCombine5.Length - 1);
-						if (PlayerPrefs.GetString(sToCombine5) != "")
+						string prefsKey5 = RotationManager.LeftKeyCustomStore.Substring(0, RotationManager.LeftKeyCustomStore.IndexOf('='));
+						string keyName5 = RotationManager.LeftKeyCustomStore.Substring(prefsKey5.Length + 1, RotationManager.LeftKeyCustomStore.Length - prefsKey5.Length - 1);
+						if (PlayerPrefs.GetString(prefsKey5) != "")
 						{
-							if (EssKIT_Options.Action__OPTIONS_GetKey(key5, PlayerPrefs.GetString(sToCombine5).Split(',')) != "")
+							if (EssKIT_Options.Action__OPTIONS_GetKey(keyName5, PlayerPrefs.GetString(prefsKey5).Split(',')) != "")
 							{
-								RotationManager.LeftKeyCustom = EssKIT_Options.Action__OPTIONS_GetKey(key5, PlayerPrefs.GetString(sToCombine5).Split(','));
+								RotationManager.LeftKeyCustom = EssKIT_Options.Action__OPTIONS_GetKey(keyName5, PlayerPrefs.GetString(prefsKey5).Split(','));
 							}
 						}
 					}
 				}
 				else if (RotationManager.RotationType == _RotationManager._RotationType.TargetObject && RotationManager.KeyFromOptionsRegistry)
 				{
-					string sToCombine6 = RotationManager.KeyToRotateFromOptionsRegistryStore.Substring(0, RotationManager.KeyToRotateFromOptionsRegistryStore.IndexOf('='));
-					string key6 = RotationManager.KeyToRotateFromOptionsRegistryStore.Substring(sToCombine6.Length + 1, RotationManager.KeyToRotateFromOptionsRegistryStore.Length - sToCombine6.Length - 1);
-					if (PlayerPrefs.GetString(sToCombine6) != "")
+					string prefsKey6 = RotationManager.KeyToRotateFromOptionsRegistryStore.Substring(0, RotationManager.KeyToRotateFromOptionsRegistryStore.IndexOf('='));
+					string keyName6 = RotationManager.KeyToRotateFromOptionsRegistryStore.Substring(prefsKey6.Length + 1, RotationManager.KeyToRotateFromOptionsRegistryStore.Length - prefsKey6.Length - 1);
+					if (PlayerPrefs.GetString(prefsKey6) != "")
 					{
-						if (EssKIT_Options.Action__OPTIONS_GetKey(key6, PlayerPrefs.GetString(sToCombine6).Split(',')) != "")
+						if (EssKIT_Options.Action__OPTIONS_GetKey(keyName6, PlayerPrefs.GetString(prefsKey6).Split(',')) != "")
 						{
-							RotationManager.KeyToRotateFromOptionsRegistry = EssKIT_Options.Action__OPTIONS_GetKey(key6, PlayerPrefs.GetString(sToCombine6).Split(','));
+							RotationManager.KeyToRotateFromOptionsRegistry = EssKIT_Options.Action__OPTIONS_GetKey(keyName6, PlayerPrefs.GetString(prefsKey6).Split(','));
 						}
 					}
 				}
@@ -387,7 +387,7 @@ namespace Essential_Kit
 			//1) Target Object
 			if (RotationManager.RotationType == _RotationManager._RotationType.TargetObject)
             {
-                Vector3 RotationOld = transform.rotation.eulerAngles;
+                Vector3 TargetRotation = transform.rotation.eulerAngles;
 				if (RotationManager.RotateAfterKeyClick)
 				{
 					if (RotationManager.KeyFromOptionsRegistry)
@@ -434,20 +434,20 @@ namespace Essential_Kit
 				{
 					// This vector points from the target to this object, so the unreversed result
 					// faces away from the target. Reversed adds 180 degrees on Y to face it.
-					RotationOld = Quaternion.LookRotation(SourceTarget.transform.position - RotationManager.Target.position).eulerAngles;
+					TargetRotation = Quaternion.LookRotation(SourceTarget.transform.position - RotationManager.Target.position).eulerAngles;
 					if (RotationManager.Reversed == true)
                     {
-						RotationOld.y += 180;
+						TargetRotation.y += 180;
 					}
 					// An ignored axis keeps the object's current angle, so the Lerp leaves that
 					// axis unchanged.
 					if (RotationManager.IgnoreAxis_X == true)
-						RotationOld.x = SourceTarget.transform.eulerAngles.x;
+						TargetRotation.x = SourceTarget.transform.eulerAngles.x;
 					if (RotationManager.IgnoreAxis_Y == true)
-						RotationOld.y = SourceTarget.transform.eulerAngles.y;
+						TargetRotation.y = SourceTarget.transform.eulerAngles.y;
 					if (RotationManager.IgnoreAxis_Z == true)
-						RotationOld.z = SourceTarget.transform.eulerAngles.z;
-					SourceTarget.transform.rotation = Quaternion.Lerp(SourceTarget.transform.rotation, Quaternion.Euler(RotationOld), RotationManager.RotationSpeed * Time.deltaTime);
+						TargetRotation.z = SourceTarget.transform.eulerAngles.z;
+					SourceTarget.transform.rotation = Quaternion.Lerp(SourceTarget.transform.rotation, Quaternion.Euler(TargetRotation), RotationManager.RotationSpeed * Time.deltaTime);
 
 				}
 			}
@@ -643,23 +643,23 @@ namespace Essential_Kit
 			// Keys on the same axis are checked in order, and the later key wins. Left overrides
 			// Right, Back overrides Forward, and Jump overrides Down. In registry mode only x and
 			// jump are read.
-			Vector3 MoveDIRECTION = new Vector3();
+			Vector3 Direction = new Vector3();
 			//Stored input
 			if (InputKeyboard.LoadInputFromOptionsRegistry)
             {
 				if (Input.GetKey(InputKeyboard.RightCustom))
 				{
-					MoveDIRECTION.x = +1;
+					Direction.x = +1;
 				}
 				if (Input.GetKey(InputKeyboard.LeftCustom))
 				{
-					MoveDIRECTION.x = -1;
+					Direction.x = -1;
 				}
 				// Vertical input from jump is used only when the body moves itself. In the physics
 				// mode, jumping goes through JumpOn.
 				if ((FreeMovement || MovementType == _MovementType.DefaultTransform) && Input.GetKey(InputKeyboard.JumpCustom))
 				{
-					MoveDIRECTION.y = +1;
+					Direction.y = +1;
 				}
 			}
 			else
@@ -667,32 +667,32 @@ namespace Essential_Kit
                 //Input
                 if (Input.GetKey(InputKeyboard.Forward))
                 {
-                    MoveDIRECTION.z = +1;
+                    Direction.z = +1;
                 }
                 if (Input.GetKey(InputKeyboard.Right))
                 {
-                    MoveDIRECTION.x = +1;
+                    Direction.x = +1;
                 }
                 if (Input.GetKey(InputKeyboard.Back))
                 {
-                    MoveDIRECTION.z = -1;
+                    Direction.z = -1;
                 }
                 if (Input.GetKey(InputKeyboard.Left))
                 {
-                    MoveDIRECTION.x = -1;
+                    Direction.x = -1;
                 }
                 if (Input.GetKey(InputKeyboard.Down))
                 {
-                    MoveDIRECTION.y = -1;
+                    Direction.y = -1;
                 }
                 if (Input.GetKey(InputKeyboard.Jump))
                 {
-                    MoveDIRECTION.y = +1;
+                    Direction.y = +1;
                 }
             }
 			// Each axis is exactly -1, 0 or +1, so any held key gives a magnitude of at least 1.
 			// This threshold therefore only separates "some key" from "no key".
-			if (MoveDIRECTION.magnitude > 0.2f)
+			if (Direction.magnitude > 0.2f)
 			{
 				RefreshEvent(1); //Moving
 			}
@@ -703,8 +703,8 @@ namespace Essential_Kit
 
 			// Moving reflects horizontal x input only. Forward, back, jump and down input leave it
 			// false.
-			if (Mathf.Abs(MoveDIRECTION.x) > 0) { Moving = true; } else { Moving = false; }
-			return MoveDIRECTION;
+			if (Mathf.Abs(Direction.x) > 0) { Moving = true; } else { Moving = false; }
+			return Direction;
         }
 
 		//Is grounded
