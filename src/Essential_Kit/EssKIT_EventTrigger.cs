@@ -289,22 +289,23 @@ namespace Essential_Kit
                     {
                         if (etEventSelection_Mouse_SpecialKeyInput)
                         {
-                            // The custom input has the form "Group=Variable": the text before the
+                            // The custom input has the form "PrefsKey=KeyName": the text before the
                             // first '=' is the PlayerPrefs key, and the text after it is the name
                             // looked up in that stored list.
-                            string _GroupKEY = etEventSelection_Mouse_CustomSpecialInput.Substring(0, etEventSelection_Mouse_CustomSpecialInput.IndexOf('='));
-                            // For "GAME.KeyboardSettings=MouseDown" the group is 21 characters
-                            // long, so the variable starts at index 22 and is 9 characters long.
-                            string _Variable = etEventSelection_Mouse_CustomSpecialInput.Substring(_GroupKEY.Length + 1, etEventSelection_Mouse_CustomSpecialInput.Length - _GroupKEY.Length - 1);
+                            string _PrefsKey = etEventSelection_Mouse_CustomSpecialInput.Substring(0, etEventSelection_Mouse_CustomSpecialInput.IndexOf('='));
+                            // For "GAME.KeyboardSettings=MouseDown" the PlayerPrefs key is 21
+                            // characters long, so the key name starts at index 22 and is 9
+                            // characters long.
+                            string _KeyName = etEventSelection_Mouse_CustomSpecialInput.Substring(_PrefsKey.Length + 1, etEventSelection_Mouse_CustomSpecialInput.Length - _PrefsKey.Length - 1);
 
                             // The stored PlayerPrefs value is read as a comma-separated list. The
                             // custom input is replaced only when that list exists and the lookup
                             // returns a non-empty result; otherwise the inspector key is used.
-                            if(PlayerPrefs.GetString(_GroupKEY) != "" && EssKIT_Options.Action__OPTIONS_GetKey(_Variable, PlayerPrefs.GetString(_GroupKEY).Split(',')) != "")
+                            if(PlayerPrefs.GetString(_PrefsKey) != "" && EssKIT_Options.Action__OPTIONS_GetKey(_KeyName, PlayerPrefs.GetString(_PrefsKey).Split(',')) != "")
                             {
                                 // This overwrites the serialized field at runtime, so Update later
                                 // passes the resolved key name to Input.
-                                etEventSelection_Mouse_CustomSpecialInput = EssKIT_Options.Action__OPTIONS_GetKey(_Variable, PlayerPrefs.GetString(_GroupKEY).Split(','));
+                                etEventSelection_Mouse_CustomSpecialInput = EssKIT_Options.Action__OPTIONS_GetKey(_KeyName, PlayerPrefs.GetString(_PrefsKey).Split(','));
                             }
                             else
                                 etEventSelection_Mouse_SpecialKeyInput = false;
@@ -362,19 +363,19 @@ namespace Essential_Kit
                 // Only Raycast mode reaches this point, because every keyboard path returned
                 // above.
                 bool rayHit = false;
-                RaycastHit ray = new RaycastHit();
+                RaycastHit hit = new RaycastHit();
 
                 if (etEventType_Raycast_Linear)
-                    rayHit = Physics.Raycast(transform.position, transform.forward, out ray, etEventType_Raycast_Length);
+                    rayHit = Physics.Raycast(transform.position, transform.forward, out hit, etEventType_Raycast_Length);
                 else
-                    rayHit = Physics.SphereCast(transform.position, etEventType_Raycast_Radius, transform.forward, out ray);
+                    rayHit = Physics.SphereCast(transform.position, etEventType_Raycast_Radius, transform.forward, out hit);
 
                 if (rayHit)
                 {
                     if (!etAllowAllEntities)
                     {
-                        //Entities true -> if ray hits a gameobject with tag
-                        if (ray.collider.tag == etTagForAllowedEntities)
+                        //Tag filter -> if ray hits a gameobject with the allowed tag
+                        if (hit.collider.tag == etTagForAllowedEntities)
                         {
                             // EntryStorage remembers that an allowed object was being hit, so an
                             // exit can be reported once on the first frame without one.
@@ -382,7 +383,7 @@ namespace Essential_Kit
                                 etRaycastEvent_EntryStorage = true;
 
                             if (etEventType_Raycast == etEventType_RaycastInternal.RaycastStay)
-                                etEvent_RenderEventTrigger(ray.transform.gameObject); //Raycast starts touching an object
+                                etEvent_RenderEventTrigger(hit.transform.gameObject); //Raycast starts touching an object
                         }
                         else
                         {
@@ -401,14 +402,14 @@ namespace Essential_Kit
                     }
                     else
                     {
-                        //Entities false -> if ray hits a  any gameobject
-                        if (ray.collider)
+                        //All entities -> if ray hits any gameobject
+                        if (hit.collider)
                         {
                             if (!etRaycastEvent_EntryStorage)
                                 etRaycastEvent_EntryStorage = true;
 
                             if (etEventType_Raycast == etEventType_RaycastInternal.RaycastStay)
-                                etEvent_RenderEventTrigger(ray.transform.gameObject);
+                                etEvent_RenderEventTrigger(hit.transform.gameObject);
                         }
                     
                         else
@@ -991,23 +992,23 @@ namespace Essential_Kit
                             {
                                 if (etEventSector.etEvent_catTransform_KeepLocation == false)
                                 {
-                                    Transform _cameraCache = null;
+                                    Transform _offsetOrigin = null;
                                     if (!etEventSector.etEvent_catTransform__TriggeredObject)
                                     {
                                         if (etEventSector.etEvent_catTransform_TargetTransform)
                                         {
-                                            _cameraCache = etEventSector.etEvent_catTransform_TargetTransform.transform;
+                                            _offsetOrigin = etEventSector.etEvent_catTransform_TargetTransform.transform;
                                         }
                                     }
                                     else
                                     {
                                         if (sender)
                                         {
-                                            _cameraCache = sender.transform;
+                                            _offsetOrigin = sender.transform;
                                         }
                                     }
-                                    if (_cameraCache)
-                                        _CachedPos = _cameraCache.position;
+                                    if (_offsetOrigin)
+                                        _CachedPos = _offsetOrigin.position;
                                 }
                             }
                         }
@@ -1445,7 +1446,7 @@ namespace Essential_Kit
                     }
             }
 
-            //En of Actions, then continue to the Forward Actions
+            //End of Actions, then continue to the Forward Actions
             if (etNextEventTriggers.Length != 0)
             {
                 foreach (EssKIT_EventTrigger _event in etNextEventTriggers)
