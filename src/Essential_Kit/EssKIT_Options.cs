@@ -295,16 +295,12 @@ namespace Essential_Kit
             // the rest keep what Action__OPTIONS_RecognizeCurrentSettings set.
             try
             {
-                string[] PlayerPrefsSettings = new string[] { };
-                string[] PlayerPrefsSound = new string[] { };
-                string[] PlayerPrefsKeyboard = new string[] { };
-
                 // Split always returns at least one element; a missing key gives [""]. The else
                 // branch is never reached, and an empty save fails at bool.Parse and lands in the
                 // catch.
-                PlayerPrefsSettings = PlayerPrefs.GetString(RegistryManager.VideoSettings).Split(',');
-                PlayerPrefsSound = PlayerPrefs.GetString(RegistryManager.SoundSettings).Split(',');
-                PlayerPrefsKeyboard = PlayerPrefs.GetString(RegistryManager.KeyboardSettings).Split(',');
+                string[] PlayerPrefsSettings = PlayerPrefs.GetString(RegistryManager.VideoSettings).Split(',');
+                string[] PlayerPrefsSound = PlayerPrefs.GetString(RegistryManager.SoundSettings).Split(',');
+                string[] PlayerPrefsKeyboard = PlayerPrefs.GetString(RegistryManager.KeyboardSettings).Split(',');
 
                 if (PlayerPrefsSettings.Length > 0)
                 {
@@ -461,8 +457,8 @@ namespace Essential_Kit
         {
             // The caption must read "WxH", for example "1280x1024", giving W=1280 and H=1024.
             // Other text throws here.
-            int W = int.Parse(Options.Video.OPT_Resolution.captionText.text.Split('x')[0].ToString());
-            int H = int.Parse(Options.Video.OPT_Resolution.captionText.text.Split('x')[1].ToString());
+            int W = int.Parse(Options.Video.OPT_Resolution.captionText.text.Split('x')[0]);
+            int H = int.Parse(Options.Video.OPT_Resolution.captionText.text.Split('x')[1]);
 
             Screen.SetResolution(W, H, Options.Video.OPT_FullScreen.isOn);
             // Setting the quality level runs first because it can reset shadows, antialiasing and
@@ -502,8 +498,7 @@ namespace Essential_Kit
         /// </summary>
         public void Action__OPTIONS_UpdateEssentialsInScene()
         {
-            EssKIT_Movement[] FP = (EssKIT_Movement[])FindObjectsOfType(typeof(EssKIT_Movement));
-            foreach (EssKIT_Movement player in FP)
+            foreach (EssKIT_Movement player in (EssKIT_Movement[])FindObjectsOfType(typeof(EssKIT_Movement)))
                 player.Action__RefreshControls();
         }
         #endregion
@@ -636,12 +631,10 @@ namespace Essential_Kit
         {
             if(KeyFormatEntry.Length > 0)
             {
-                int Iterator = 0;
-                foreach (string entry in KeyFormatEntry)
+                foreach (string Comp in KeyFormatEntry)
                 {
                     try
                     {
-                        var Comp = KeyFormatEntry[Iterator];
                         var index = Comp.LastIndexOf('='); //Remove old key name
                         // An entry without '=' makes index -1. Substring then throws and the catch
                         // returns "", ending the search even if a later entry would match.
@@ -649,8 +642,6 @@ namespace Essential_Kit
 
                         if (KeyName == Key)
                             return Comp.Substring(Key.Length + 1, Comp.Length - Key.Length - 1);
-
-                        Iterator++;
                     }
                     catch { return ""; }
                 }
