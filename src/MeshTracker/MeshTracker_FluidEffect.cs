@@ -91,9 +91,9 @@ namespace MeshTracker
             blobCount=count;
         }
 
-        public void PUBLIC_CursorIsSender(bool True_)
+        public void PUBLIC_CursorIsSender(bool isSender)
         {
-            FromCursor=True_;
+            FromCursor=isSender;
         }
         public void PUBLIC_InstantiateFluidAndSimulateFluid_Effect_Blob(Transform Location)
         {
@@ -110,25 +110,24 @@ namespace MeshTracker
                 trackedPosition=Location.GetComponent<MeshTracker_Track>().mmt_HitLocationHistory+Vector3.up*0.5f;
             }
             float StepDivision = 0;
-            int count=blobCount;
             // Blobs fan out evenly around Y: six blobs are 60 degrees apart, at 0, 60 and so on up
             // to 300.
-            float FractionRotation = 360f / count;
-            for (int i = 0; i < count; i++)
+            float FractionRotation = 360f / blobCount;
+            for (int i = 0; i < blobCount; i++)
             {
-                GameObject Fl = Instantiate(this.gameObject, trackedPosition, Quaternion.identity);
-                MeshTracker_FluidEffect Afl = Fl.GetComponent<MeshTracker_FluidEffect>();
-                Fl.hideFlags = HideFlags.HideInHierarchy;
+                GameObject Clone = Instantiate(this.gameObject, trackedPosition, Quaternion.identity);
+                MeshTracker_FluidEffect CloneEffect = Clone.GetComponent<MeshTracker_FluidEffect>();
+                Clone.hideFlags = HideFlags.HideInHierarchy;
                 // Clones copy the template's enabled states, so the component and its track are
                 // switched on explicitly.
-                Afl.enabled = true;
-                Afl.GetComponent<MeshTracker_Track>().enabled = true;
-                Fl.transform.rotation = Quaternion.Euler(0, StepDivision, 0);
+                CloneEffect.enabled = true;
+                CloneEffect.GetComponent<MeshTracker_Track>().enabled = true;
+                Clone.transform.rotation = Quaternion.Euler(0, StepDivision, 0);
                 StepDivision += FractionRotation;
                 // The clone's simulation is started here alone, not by its Start as well.
-                Afl.StartFluidOnStart = false;
-                Afl.Start();
-                Afl.PUBLIC_SimulateFluid();
+                CloneEffect.StartFluidOnStart = false;
+                CloneEffect.Start();
+                CloneEffect.PUBLIC_SimulateFluid();
             }
         }
         public void PUBLIC_InstantiateFluidAndSimulateFluid_Effect_RightOffset(Transform Location)
@@ -139,16 +138,16 @@ namespace MeshTracker
                 trackedPosition=Location.GetComponent<MeshTracker_Track>().mmt_HitLocationHistory+Vector3.up*0.5f;
             }
 
-            GameObject Fl = Instantiate(this.gameObject, trackedPosition, Quaternion.identity);
-            MeshTracker_FluidEffect Afl = Fl.GetComponent<MeshTracker_FluidEffect>();
-            Fl.hideFlags = HideFlags.HideInHierarchy;
-            Afl.enabled = true;
-            Afl.GetComponent<MeshTracker_Track>().enabled = true;
+            GameObject Clone = Instantiate(this.gameObject, trackedPosition, Quaternion.identity);
+            MeshTracker_FluidEffect CloneEffect = Clone.GetComponent<MeshTracker_FluidEffect>();
+            Clone.hideFlags = HideFlags.HideInHierarchy;
+            CloneEffect.enabled = true;
+            CloneEffect.GetComponent<MeshTracker_Track>().enabled = true;
             // Turned 90 degrees to the right of Location's facing; the left variant uses -90.
-            Fl.transform.rotation = Location.rotation * Quaternion.Euler(0,90,0);
-            Afl.StartFluidOnStart = false;
-            Afl.Start();
-            Afl.PUBLIC_SimulateFluid();
+            Clone.transform.rotation = Location.rotation * Quaternion.Euler(0,90,0);
+            CloneEffect.StartFluidOnStart = false;
+            CloneEffect.Start();
+            CloneEffect.PUBLIC_SimulateFluid();
         }
         public void PUBLIC_InstantiateFluidAndSimulateFluid_Effect_LeftOffset(Transform Location)
         {
@@ -158,32 +157,32 @@ namespace MeshTracker
                 trackedPosition=Location.GetComponent<MeshTracker_Track>().mmt_HitLocationHistory+Vector3.up*0.5f;
             }
 
-            GameObject Fl = Instantiate(this.gameObject, trackedPosition, Quaternion.identity);
-            MeshTracker_FluidEffect Afl = Fl.GetComponent<MeshTracker_FluidEffect>();
-            Fl.hideFlags = HideFlags.HideInHierarchy;
-            Afl.enabled = true;
-            Afl.GetComponent<MeshTracker_Track>().enabled = true;
-            Fl.transform.rotation = Location.rotation * Quaternion.Euler(0,-90,0);
-            Afl.StartFluidOnStart = false;
-            Afl.Start();
-            Afl.PUBLIC_SimulateFluid();
+            GameObject Clone = Instantiate(this.gameObject, trackedPosition, Quaternion.identity);
+            MeshTracker_FluidEffect CloneEffect = Clone.GetComponent<MeshTracker_FluidEffect>();
+            Clone.hideFlags = HideFlags.HideInHierarchy;
+            CloneEffect.enabled = true;
+            CloneEffect.GetComponent<MeshTracker_Track>().enabled = true;
+            Clone.transform.rotation = Location.rotation * Quaternion.Euler(0,-90,0);
+            CloneEffect.StartFluidOnStart = false;
+            CloneEffect.Start();
+            CloneEffect.PUBLIC_SimulateFluid();
         }
 
         public void PUBLIC_InstantiateFluidAndSimulateFluid(Vector3 StartPosition, Quaternion StartRotation, float Speed, float Drag,float StartSize,float EndSize)
         {
-            GameObject Fl = Instantiate(this.gameObject, StartPosition, StartRotation);
-            MeshTracker_FluidEffect Afl = Fl.GetComponent<MeshTracker_FluidEffect>();
-            Fl.hideFlags = HideFlags.HideInHierarchy;
-            Afl.enabled = true;
-            Afl.GetComponent<MeshTracker_Track>().enabled = true;
+            GameObject Clone = Instantiate(this.gameObject, StartPosition, StartRotation);
+            MeshTracker_FluidEffect CloneEffect = Clone.GetComponent<MeshTracker_FluidEffect>();
+            Clone.hideFlags = HideFlags.HideInHierarchy;
+            CloneEffect.enabled = true;
+            CloneEffect.GetComponent<MeshTracker_Track>().enabled = true;
             // Set before Start, which copies FluidSpeed into the running speed.
-            Afl.FluidSpeed = Speed;
-            Afl.FluidDrag = Drag;
-            Afl.FluidStartSize = StartSize;
-            Afl.FluidEndSize = EndSize;
-            Afl.StartFluidOnStart = false;
-            Afl.Start();
-            Afl.PUBLIC_SimulateFluid();
+            CloneEffect.FluidSpeed = Speed;
+            CloneEffect.FluidDrag = Drag;
+            CloneEffect.FluidStartSize = StartSize;
+            CloneEffect.FluidEndSize = EndSize;
+            CloneEffect.StartFluidOnStart = false;
+            CloneEffect.Start();
+            CloneEffect.PUBLIC_SimulateFluid();
         }
     }
 }
