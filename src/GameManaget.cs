@@ -243,7 +243,7 @@ public class GameManaget : MonoBehaviour
             ShipAnimator.GetComponentInChildren<Collider>().enabled=false;
             EndSound.Play();
             finalStats.text="you have fixed <b>"+currentTimerLevel.ToString()+"</b> ships!";
-            ///Ranking System
+            //Ranking System
             List<string> fromMemory=new List<string>();
             // This list is read before ApplyPlayer stores the current run, so the current score is
             // not among the entries shown.

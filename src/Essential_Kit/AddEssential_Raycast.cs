@@ -45,8 +45,6 @@ namespace Essential_Kit
             }
 
             /////////Raycast
-            internal_Hit = new RaycastHit();
-
             // No max distance is passed, so the ray is unlimited and the line ends exactly at the
             // hit point.
             if (Physics.Raycast(internal_Ray, out internal_Hit))
